@@ -1,0 +1,96 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+using Forms = System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+using RenvaNia;
+
+namespace WelmeVan
+{
+	public partial class NewPlayListWindow : Window
+	{
+
+		#region 函数
+		public NewPlayListWindow()
+		{
+			InitializeComponent();
+			// Enter closes the dialog without saving or invoking the callback.
+			this.PreviewKeyUp += OnWindowKeyUp;
+			this.KeyUp += OnWindowKeyUp;
+		}
+		#endregion
+
+		#region 按键事件
+		private void OnWindowKeyUp(object sender, KeyEventArgs e)
+		{
+			try
+			{
+				if(e.Key == Key.Enter)
+				{
+					this.Close();
+				}
+			}
+			catch(Exception)
+			{
+			}
+		}
+		#endregion
+		private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		{
+			try
+			{
+				if(e.ButtonState == MouseButtonState.Pressed)
+				{
+					this.DragMove();
+				}
+			}
+			catch(Exception)
+			{
+			}
+		}
+
+		/// <summary>
+		/// Rejects empty names and those containing ? \ * | " “ &lt; &gt; : /; whitespace-only
+		/// names pass.
+		/// </summary>
+		private void Save_Click(object sender, RoutedEventArgs e)
+		{
+			try
+			{
+				string str = TitleName.Text;
+				if(str.Length == 0)
+				{
+					MessageBox.Show("标题不能为空");
+					return;
+				}
+
+				//检查命名规则
+				if(Regex.IsMatch(str, @"[?\\*|""“<>:/]"))
+				{
+					MessageBox.Show("名字不能含有? * : \" < > \\ / | ");
+					return;
+				}
+
+				// The callback gets the name only after validation; the dialog closes even with no
+				// subscriber.
+				NewPlayListAct?.Invoke(str);
+				this.Close();
+			}
+			catch(System.Exception ex)
+			{
+				MessageBox.Show("保存错误"+ex.ToString());
+			}
+		}
+
+		private void Close_Click(object sender, RoutedEventArgs e)
+		{
+			this.Close();
+		}
+
+		public Action<string> NewPlayListAct;
+	}
+}

@@ -1,0 +1,11 @@
+namespace DefaultPluginModule
+{
+    /// <summary>
+    /// Empty holder type; nothing in the shown code constructs or reads it.
+    /// </summary>
+    public class EffectConfigValue
+    {
+        public EffectConfigValue() { }
+
+    }
+}
