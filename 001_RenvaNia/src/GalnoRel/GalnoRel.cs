@@ -322,4 +322,46 @@ namespace GalnoRel
         //</read>
     }
     //</structure>
+
+    //_<structure name="SavePluginGroup">
+    public class SavePluginGroup : JceStruct
+    {
+        //<property type="int" name="iReserve" tag="0" required="false" default="0" hungarian="i"/>
+        public int iReserve { get; set; } = 0;
+        //<property type="string" name="sKey" tag="1" required="false" default="&quot;&quot;" hungarian="s"/>
+        public string sKey { get; set; } = "";
+        //<write>
+        public override void WriteTo(JceOutputStream _os)
+        {
+            _os.Write(iReserve, 0);
+            _os.Write(sKey, 1, false);
+        }
+        //</write>
+
+        //<read>
+        public override void ReadFrom(JceInputStream _is)
+        {
+            iReserve = _is.Read(iReserve, 0, false);
+            sKey = _is.Read(sKey, 1, false);
+        }
+        //</read>
+    }
+    //</structure>
+
+    // Packet codes carried in PrimaryProtocol.iUrl.
+    public enum PrimaryPackType
+    {
+        Connected,
+        Config,
+        ShowDesign,
+        SaveConfig,
+        SwitchEffect,
+        PluginLoad,
+        PluginConfig,
+        PluginSwitch,
+        SavePluginGroup,
+        LoadedSuccend,
+        RefreshDesign,
+        RefreshPluginGroup,
+    }
 }

@@ -29,7 +29,7 @@ namespace RenvaNia
                             StartInfo =
                         {
                             CreateNoWindow=true,
-                            FileName = "git ",
+                            FileName = "git",
                             Arguments = "--help",
                     
                             UseShellExecute = false,

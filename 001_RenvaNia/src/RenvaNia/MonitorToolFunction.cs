@@ -5,7 +5,6 @@ using System.Windows;
 using System.Runtime.InteropServices;
 using System.Windows.Interop;
 using System.Drawing;
-using ColkFx.Common;
 using ColkFx.Management;
 using ColkFx.Win32Desktop;
 
