@@ -244,7 +244,7 @@ namespace WelmeVan
                         m_effectPipeServer.Start();
                     }
                     RunEffectClient();
-                    MainVM.Instance.OnEffectChanged();
+                    NotifyEffectChanged();
                 }
                 catch
                 {
@@ -330,7 +330,7 @@ namespace WelmeVan
                             RefreshDesignProtocol refresh = Wup.WupHelper.ByteToResp<RefreshDesignProtocol>(response.vData.ToArray());
                             // Cleared so a later relaunch does not reapply the previous command.
                             _command = "";
-                            MainVM.Instance?.RefreshDesign(refresh);
+                            NotifyRefreshDesign(refresh);
                             break;
                         }
                     case PrimaryPackType.RefreshPluginGroup:
@@ -338,7 +338,7 @@ namespace WelmeVan
                             RefreshPluginGroup refresh = Wup.WupHelper.ByteToResp<RefreshPluginGroup>(response.vData.ToArray());
                             // Cleared so a later relaunch does not reapply the previous command.
                             _command = "";
-                            MainVM.Instance?.RefreshPluginGroup(refresh);
+                            NotifyRefreshPluginGroup(refresh);
                             break;
                         }
                 }
@@ -349,6 +349,12 @@ namespace WelmeVan
             }
 
         }
+
+        // MainVM's type holds WPF types; its calls stay in these methods so that the pipe handling
+        // above is compiled and runs where WPF cannot load (the tests).
+        static void NotifyEffectChanged() => MainVM.Instance.OnEffectChanged();
+        static void NotifyRefreshDesign(RefreshDesignProtocol refresh) => MainVM.Instance?.RefreshDesign(refresh);
+        static void NotifyRefreshPluginGroup(RefreshPluginGroup refresh) => MainVM.Instance?.RefreshPluginGroup(refresh);
 
         public void ToSendClient(PrimaryPackType packType)
         {

@@ -5,7 +5,6 @@ using System.Windows;
 
 using ColkFx.UI;
 using ColkFx.UI.Controls.Buttons;
-using ColkFx.UI.Controls.Containers;
 
 using RenvaNia;
 

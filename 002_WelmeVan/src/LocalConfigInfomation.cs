@@ -1,4 +1,4 @@
-using RenlevexFx.UI;
+using ColkFx.UI;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -199,7 +199,7 @@ namespace WelmeVan
                 }
                 // Every non-Default source type, not only effect wallpapers, falls back to
                 // MainVM.Instance.sEffectPath.
-                return MainVM.Instance.sEffectPath;
+                return EffectPath();
             }
             // Only a drive-qualified path with a backslash, such as a path containing ":\", counts
             // as absolute and is returned unchanged. Any other form is joined to a base folder
@@ -214,8 +214,11 @@ namespace WelmeVan
                 // "\fx\snow".
                 return AppDomain.CurrentDomain.BaseDirectory + "\\" + sPackagePath;
             }
-            return MainVM.Instance.sEffectPath + "\\" + sPackagePath;
+            return EffectPath() + "\\" + sPackagePath;
         }
+        // MainVM's type holds WPF types; reading it here keeps GetPackagePath usable where WPF
+        // cannot load (the tests).
+        static string EffectPath() => MainVM.Instance.sEffectPath;
         /// <summary>
         /// 获取dll文件路径
         /// </summary>

@@ -1,4 +1,3 @@
-using WelmeVan.VM;
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -7,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using ColkFX.Common;
 
 namespace WelmeVan
 {

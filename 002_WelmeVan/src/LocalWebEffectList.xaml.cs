@@ -3,9 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using WelmeVan.VM;
 using System.Windows.Data;
-using ColkFX.Common;
 
 namespace WelmeVan
 {

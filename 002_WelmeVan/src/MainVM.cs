@@ -603,7 +603,7 @@ namespace WelmeVan
             }
             return localDesignList;
         }
-        List<LocalDesignItem> LoadGitDesign()
+        internal List<LocalDesignItem> LoadGitDesign()
         {
             List<LocalDesignItem> localDesignList = new List<LocalDesignItem>();
 
@@ -1486,7 +1486,7 @@ namespace WelmeVan
 
                   }
                   int result = 0;
-                  RenvaNia.Win32.SendMessageTimeout(RenvaNia.DesktopWindowManger.Instance.ProgmanHandle, (int)RenvaNia.Win32.WM.SPAWN_WORKER, 1, 0, RenvaNia.Win32.SMTO.NORMAL, 1000, ref result);
+                  ColkFx.Win32Desktop.Win32.SendMessageTimeout(RenvaNia.DesktopWindowManger.Instance.ProgmanHandle, (int)ColkFx.Win32Desktop.Win32.WM.SPAWN_WORKER, 1, 0, ColkFx.Win32Desktop.Win32.SMTO.NORMAL, 1000, ref result);
                   System.Threading.Thread.Sleep(1000);
                   RenvaNia.AssistTools.Instance.RefreshDesktop();
                   Process.Start(new ProcessStartInfo() { FileName = sNewUpdataFilePath, Arguments = "-U", UseShellExecute = true });
@@ -4297,7 +4297,7 @@ namespace WelmeVan
         }
         public void OnEffectChanged()
         {
-            _lastChangeTick = TimeHelp.GetTickCount64();
+            _lastChangeTick = CydeRel.TimeHelp.GetTickCount64();
         }
         public void SaveLastConfig()
         {
@@ -4316,7 +4316,7 @@ namespace WelmeVan
                 ViewModel.MainSettingMgr.Instance.SaveLocalWebList(vLocalWebList);
             if (vLocalDesignList.Count > 0)
                 ViewModel.MainSettingMgr.Instance.SaveDesignInfo(vLocalDesignList);
-            _lastSaveTick = TimeHelp.GetTickCount64();
+            _lastSaveTick = CydeRel.TimeHelp.GetTickCount64();
         }
         public string GetTempDownloadFolder()
         {

@@ -1,7 +1,6 @@
-using WelmeVan.GalnoRel;
-using WelmeVan.RenvaNia;
-using WelmeVan.Jsons;
-using WelmeVan.src.main.win;
+using GalnoRel;
+using RenvaNia;
+using RalvaZa;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -26,7 +25,7 @@ namespace WelmeVan
     /// restored when a design is left, and PluginDesign is the set of the current design or plugin
     /// group.
     /// </summary>
-    public class MonitorEffectInfo : RenlevexFx.UI.ViewModelBase
+    public class MonitorEffectInfo : ColkFx.UI.ViewModelBase
     {
         /// <summary>
         ///是否多进程，多进程要使用效果服务
@@ -427,7 +426,7 @@ namespace WelmeVan
                 _autoSwitchTimer.Elapsed += OnSwichTimer;
             }
             // Each start measures the interval from now, even when the timer was already running.
-            _curTick = TimeHelp.GetTickCount64();
+            _curTick = CydeRel.TimeHelp.GetTickCount64();
             bStartAutoSwitch = true;
             _autoSwitchTimer.Start();
         }
@@ -453,7 +452,7 @@ namespace WelmeVan
                 // The span is kept in minutes and the check works in milliseconds, so 1 hour 30
                 // minutes gives 90 * 60000 = 5,400,000 ms.
                 var allSec = GetCurSwitchSpan() * 60000;
-                var tmpTick = TimeHelp.CheckIntervalLeft(_curTick, (ulong)allSec, ref iLeftSec);
+                var tmpTick = CydeRel.TimeHelp.CheckIntervalLeft(_curTick, (ulong)allSec, ref iLeftSec);
                 // A zero result is treated as not yet due. Only the remaining seconds are
                 // published, and no switch happens.
                 if (tmpTick == 0)
@@ -601,7 +600,7 @@ namespace WelmeVan
                                 System.Threading.Thread.Sleep(100);
                             }
                             System.Threading.Thread.Sleep(200);
-                            RenlevexFx.UI.Helper.InvokeOnUIAsync(() =>
+                            ColkFx.UI.Helper.InvokeOnUIAsync(() =>
                             {
                                 bShowDesignBtn = true;
                                 service.Run(sEffectDll, sConfigInfo);
@@ -653,7 +652,7 @@ namespace WelmeVan
             // A design saved by id is looked up in MainVM.Instance.vLocalDesignList, and nothing
             // happens when no id matches. A design saved by path is reloaded only while its file
             // exists. The argument is not used.
-            RenlevexFx.UI.Helper.InvokeOnUIAsync(() =>
+            ColkFx.UI.Helper.InvokeOnUIAsync(() =>
             {
                 if (string.IsNullOrEmpty(sUserDesignPath))
                 {
@@ -681,7 +680,7 @@ namespace WelmeVan
         /// </summary>
         public void RefreshLastDesignNew()
         {
-            RenlevexFx.UI.Helper.InvokeOnUIAsync(() =>
+            ColkFx.UI.Helper.InvokeOnUIAsync(() =>
             {
                 string strPath = System.IO.Path.GetDirectoryName(sUserDesignPath);
                 string strDesignJson = "";

@@ -1,4 +1,3 @@
-using ColkFx.Extensions;
 using ColkFx.UI;
 using Newtonsoft.Json;
 

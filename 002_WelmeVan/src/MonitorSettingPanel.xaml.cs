@@ -1,6 +1,3 @@
-using WelmeVan.CefHelper;
-using WelmeVan.Control;
-using WelmeVan.Setting;
 using WelmeVan.ViewModel;
 using RenvaNia;
 using System.Windows;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using WelmeVan.Utils;
 using System.Windows.Threading;
 using ColkFx.UI.Controls.Buttons;
 using System.Security.Cryptography;

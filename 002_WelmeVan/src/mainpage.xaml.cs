@@ -134,7 +134,7 @@ namespace WelmeVan
                     Application.Current.Dispatcher.InvokeAsync(() =>
                     {
                         Navigate();
-                        MainVM.Instance.RefreshMainPage = TimeHelp.GetTickCount64();
+                        MainVM.Instance.RefreshMainPage = CydeRel.TimeHelp.GetTickCount64();
                     });
                 }
                 catch { }

@@ -8,8 +8,7 @@ using Newtonsoft.Json;
 
 using System.Windows.Interop;
 using RenvaNia;
-using RenvaNia.Win32;
-using RenvaNia.Win32.Structs;
+using ColkFx.Win32Desktop;
 
 namespace WelmeVan
 {
@@ -168,7 +167,7 @@ namespace WelmeVan
 				Rect aRect = new Rect((int)aPoint.X / dpi, (int)aPoint.Y / dpi, (int)_syncCtrl.ActualWidth, (int)_syncCtrl.ActualHeight);
 				//设置位置
 				int u16flags = 0x0040 | 0x0010;
-				User32.SetWindowPos(_curWindowHwnd, new IntPtr(0), (int)(aRect.Left * dpi), (int)(aRect.Top * dpi), (int)(aRect.Width * dpi), (int)(aRect.Height * dpi), u16flags);
+				Win32.SetWindowPos(_curWindowHwnd, new IntPtr(0), (int)(aRect.Left * dpi), (int)(aRect.Top * dpi), (int)(aRect.Width * dpi), (int)(aRect.Height * dpi), u16flags);
 			}
 			catch (Exception)
 			{

@@ -65,11 +65,13 @@ namespace DefaultPluginModule
         "Sun.", "Mon.", "Tue.", "Wed.", "Thu.", "Fri.", "Sat.",
         "星期日","星期一","星期二","星期三","星期四","星期五","星期六"};
 
+        private readonly string _updateTimeKey = "UpdateTime" + Guid.NewGuid().ToString();
+
         private static string[] AnteFormat = new string[] { "AM", "PM", "Am", "Pm", "am", "pm", "A.", "P.", "上午", "下午" };
         public void OnTimer()
         {
-            // The check is keyed by name, not per instance, so it is shared across controls.
-            bool doUpdateTime = CydeRel.TimeHelp.CheckOperateInterval("UpdateTime", 1000);
+            // Keyed per instance, so every control updates its own clock once a second.
+            bool doUpdateTime = CydeRel.TimeHelp.CheckOperateInterval(_updateTimeKey, 1000);
             if (_rotateAnimation.IsPowerOn() || _pivotAnimation.IsPowerOn() || doUpdateTime)
             {
                 Application.Current?.Dispatcher?.InvokeAsync(() =>

@@ -41,7 +41,7 @@ namespace WelmeVan.Helper
                 // Lower-casing before hashing maps paths differing only in case to one thumbnail.
                 string file_path_str = new string(filePath.ToLower());
 
-                string md5 = RenlevexFx.Tools.StringTools.GetStringMD5(ref file_path_str).ToLower();
+                string md5 = ColkFx.Tools.StringTools.GetStringMD5(ref file_path_str).ToLower();
 
 
                 return GetSaveDir() + md5 + ".jpg";

@@ -42,7 +42,7 @@ namespace WelmeVan.Helper
 
                 string file_path_str = new string(filePath.ToLower());
 
-                string md5 = RenlevexFx.Tools.StringTools.GetStringMD5(ref file_path_str).ToLower();
+                string md5 = ColkFx.Tools.StringTools.GetStringMD5(ref file_path_str).ToLower();
 
                 string dir = AssistTools.Instance.GetAppdataPath("")+"\\WelmeVan\\ImageThumb\\";
                 if (!Directory.Exists(dir))

@@ -4,10 +4,13 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Windows;
+using ColkFx.UI;
 namespace CydeRel
 {
     public class EffectConfigInfo : ViewModelBase
     {
+        public const int TYPE_PROGRAM = 1;
+        public const int TYPE_VIDEO = 2;
         string _effectName = "";
         int _effectType = 1;
         bool _isMultiConfigs = false;

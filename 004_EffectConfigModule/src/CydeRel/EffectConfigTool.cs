@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Threading;
 using System.Windows.Threading;
-using ColkFX;
 
 namespace CydeRel
 {
@@ -272,7 +271,7 @@ namespace CydeRel
                                             {
                                                 if (!File.Exists(filename))
                                                 {
-                                                    App.Current.Dispatcher.Invoke(() => {
+                                                    Application.Current.Dispatcher.Invoke(() => {
                                                         MessageBox.Show("保存设计失败, 关键文件丢失, 是否此前存在删除操作?");
                                                         return;
                                                     });
@@ -1223,7 +1222,7 @@ namespace CydeRel
                                     {
                                         configItem.typeIndex = EffectConfigItem.FOLDER_SELECT_INDEX;
 
-                                        configItem.labelItem.value = itemValue;
+                                        configItem.folderSelItem.value = itemValue;
 
                                         break;
                                     }
