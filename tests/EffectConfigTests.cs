@@ -93,6 +93,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ParseFileReadsAVideoEffectsDescriptionWithItsSavedFile()
+        {
+            var description = Path.Combine(_tmp, "config.json");
+            File.WriteAllText(description, Description);
+            WriteSaved(@"{ ""vConfig"": [ { ""sKey"": ""fs"", ""sValue"": ""/pics/a.png"" } ] }");
+            var info = EffectConfigTool.EffectConfigParseFile(description, _effect);
+            Assert.Equal((EffectConfigInfo.TYPE_VIDEO, _tmp, 14), (info.effectType, info.effectDictPath, info.items.Count));
+            Assert.Equal("/pics/a.png", Item(info, "fs").GetValue());
+            Assert.Empty(EffectConfigTool.EffectConfigParseFile(Path.Combine(_tmp, "none.json"), _effect).items);
+        }
+
+        [Fact]
         public void SavedConfigIsReadBackByTheNextParse()
         {
             var info = Parse();
