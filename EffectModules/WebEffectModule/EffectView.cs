@@ -8,7 +8,7 @@ using System.Text.Json;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace WebEffectModule
+namespace EffectModules
 {
     /// <summary>
     /// WebEffectModule_v1.0: shows in the browser control the page of the web effect its command

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 
-namespace WebEffectModule
+namespace EffectModules
 {
     /// <summary>
     /// The entry the host finds by name: one EffectView per guid, driven through NotifyEffect.
