@@ -186,24 +186,8 @@ namespace RalvaZa
 
         void OnRefreshDesign(string designPath, EffectDesign design)
         {
-            Send(new RefreshDesignProtocol
-            {
-                strPath = designPath,
-                author = design.author,
-                email = design.email,
-                sName = design.sName,
-                sDesc = design.sDesc,
-                sEffectName = design.sEffectName,
-                iEffectType = design.iEffectType,
-                sConfigFile = design.sConfigFile,
-                sThumbFile = design.sThumbFile,
-                lCreatTime = design.lCreatTime,
-                sEffectExPath = design.sEffectExPath,
-                sDesignRatio = design.sDesignRatio,
-                bSavePlugin = design.bSavePlugin,
-                sGroup = design.sGroup,
-                iEnergyLevel = design.iEnergyLevel
-            }, PrimaryPackType.RefreshDesign);
+            design.strPath = designPath;
+            Send(design, PrimaryPackType.RefreshDesign);
         }
 
         void Send(JceStruct jce, PrimaryPackType packType)

@@ -43,22 +43,12 @@ namespace CydeRel
         public string dateTime { get; set; } = "";
     }
 
-    public class EffectDesign
+    /// <summary>
+    /// The design record written to design.cfg: the same record the effect process sends the program as
+    /// RefreshDesign, and that the program reads back as EffectDesignJson.
+    /// </summary>
+    public class EffectDesign : GalnoRel.RefreshDesignProtocol
     {
-        public string author { get; set; } = "";
-        public string email { get; set; } = "";
-        public string sName { get; set; } = "";
-        public string sDesc { get; set; } = "";
-        public string sEffectName { get; set; } = "";
-        public string sConfigFile { get; set; } = "";
-        public string sThumbFile { get; set; } = "";
-        public string sEffectExPath { get; set; } = "";
-        public int iEffectType { get; set; }
-        public long lCreatTime { get; set; }
-        public string sDesignRatio { get; set; } = "";
-        public int iEnergyLevel { get; set; } = 3;
-        public string sGroup { get; set; } = "";
-        public bool bSavePlugin { get; set; } = false;
     }
 
     public class EffectConfigEvent
