@@ -21,6 +21,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using WpfToolkit.Controls;
+using CydeRel;
 
 namespace WelmeVan
 {
@@ -2715,7 +2716,7 @@ namespace WelmeVan
                             var webdir = RenvaNia.AssistTools.Instance.GetAppdataPath("WelmeVan\\WebSiteEffect");
                             if (dir.IndexOf(webdir, 0, StringComparison.CurrentCultureIgnoreCase) != -1)
                             {
-                                Directory.Delete(w.EffectPath, true);
+                                Directory.Delete(dir, true);
                             }
                         }
                     }
@@ -4297,7 +4298,7 @@ namespace WelmeVan
         }
         public void OnEffectChanged()
         {
-            _lastChangeTick = CydeRel.TimeHelp.GetTickCount64();
+            _lastChangeTick = TimeHelp.GetTickCount64();
         }
         public void SaveLastConfig()
         {
@@ -4316,7 +4317,7 @@ namespace WelmeVan
                 ViewModel.MainSettingMgr.Instance.SaveLocalWebList(vLocalWebList);
             if (vLocalDesignList.Count > 0)
                 ViewModel.MainSettingMgr.Instance.SaveDesignInfo(vLocalDesignList);
-            _lastSaveTick = CydeRel.TimeHelp.GetTickCount64();
+            _lastSaveTick = TimeHelp.GetTickCount64();
         }
         public string GetTempDownloadFolder()
         {
@@ -4561,11 +4562,13 @@ namespace WelmeVan
             var fileName = Path.GetFileNameWithoutExtension(designFile);
             string sInstallPath = RenvaNia.AssistTools.Instance.GetAppdataPath("WelmeVan\\Design\\") + fileName;
             string designPath = sInstallPath.ToLower();
-            if (vExitsDesignPath.ContainsKey(designPath))
+            // vExitsDesignPath is keyed by the design's design.cfg path (see LoadDesignByPath).
+            string designCfgPath = designPath + "\\design.cfg";
+            if (vExitsDesignPath.ContainsKey(designCfgPath))
             {
                 if (!cover)
                     return;
-                Instance.DeleteDesignCmd?.Execute(vExitsDesignPath[designPath]);
+                Instance.DeleteDesignCmd?.Execute(vExitsDesignPath[designCfgPath]);
             }
             if (Directory.Exists(sInstallPath))
             {

@@ -15,6 +15,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using CydeRel;
 
 namespace WelmeVan
 {
@@ -426,7 +427,7 @@ namespace WelmeVan
                 _autoSwitchTimer.Elapsed += OnSwichTimer;
             }
             // Each start measures the interval from now, even when the timer was already running.
-            _curTick = CydeRel.TimeHelp.GetTickCount64();
+            _curTick = TimeHelp.GetTickCount64();
             bStartAutoSwitch = true;
             _autoSwitchTimer.Start();
         }
@@ -452,7 +453,7 @@ namespace WelmeVan
                 // The span is kept in minutes and the check works in milliseconds, so 1 hour 30
                 // minutes gives 90 * 60000 = 5,400,000 ms.
                 var allSec = GetCurSwitchSpan() * 60000;
-                var tmpTick = CydeRel.TimeHelp.CheckIntervalLeft(_curTick, (ulong)allSec, ref iLeftSec);
+                var tmpTick = TimeHelp.CheckIntervalLeft(_curTick, (ulong)allSec, ref iLeftSec);
                 // A zero result is treated as not yet due. Only the remaining seconds are
                 // published, and no switch happens.
                 if (tmpTick == 0)

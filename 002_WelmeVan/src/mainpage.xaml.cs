@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using CydeRel;
 
 namespace WelmeVan
 {
@@ -134,7 +135,7 @@ namespace WelmeVan
                     Application.Current.Dispatcher.InvokeAsync(() =>
                     {
                         Navigate();
-                        MainVM.Instance.RefreshMainPage = CydeRel.TimeHelp.GetTickCount64();
+                        MainVM.Instance.RefreshMainPage = TimeHelp.GetTickCount64();
                     });
                 }
                 catch { }

@@ -19,8 +19,9 @@ namespace WelmeVan
 		public NewPluginGroupWindow()
 		{
 			InitializeComponent();
-			// Only PreviewKeyUp is hooked; Enter closes without saving.
-			this.PreviewKeyUp += OnWindowKeyUp;
+			// Enter saves the typed name as the save button does. It is taken on key down, so the
+			// Enter that dismisses a message box of Save_Click does not save again on its key up.
+			this.PreviewKeyDown += OnWindowKeyUp;
 		}
 		#endregion
 
@@ -31,7 +32,7 @@ namespace WelmeVan
 			{
 				if(e.Key == Key.Enter)
 				{
-					this.Close();
+					Save_Click(sender, e);
 				}
 			}
 			catch(Exception)
