@@ -14,7 +14,7 @@ namespace CydeRel
     {
         static string GetRoot()
         {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "WelmeVan");
+            return AssistTools.Instance.GetAppdataPath("WelmeVan");
         }
 
         /// <summary>The design's folder, ending with a separator.</summary>
@@ -100,7 +100,7 @@ namespace CydeRel
         /// <summary>Milliseconds since the system started.</summary>
         public static UInt64 GetTickCount64()
         {
-            return (UInt64)Environment.TickCount64;
+            return ColkFx.Win32Desktop.Win32.GetTickCount64();
         }
 
         /// <summary>The current tick when more than interval ms have passed since startTick; else 0, with the
