@@ -33,7 +33,7 @@ namespace Wup.Jce
             {
                 int start = _pos;
                 ReadHead(out type, out int curTag);
-                if (type == JceType.StructEnd || curTag > tag)
+                if (curTag > tag)
                 {
                     _pos = start;
                     return false;
@@ -67,36 +67,13 @@ namespace Wup.Jce
             throw new InvalidOperationException("jce: type " + type + " is not a number");
         }
 
+        /// <summary>Skips a field of a type JceOutputStream writes: a number, a string or a byte list.</summary>
         private void SkipField(byte type)
         {
             switch (type)
             {
-                case JceType.Float: _pos += 4; break;
-                case JceType.Double: _pos += 8; break;
                 case JceType.String1: _pos += 1 + _buf[_pos]; break;
                 case JceType.String4: _pos += 4 + BinaryPrimitives.ReadInt32BigEndian(_buf.AsSpan(_pos)); break;
-                case JceType.Map:
-                case JceType.List:
-                    {
-                        ReadHead(out byte lenType, out _);
-                        long count = ReadNumber(lenType) * (type == JceType.Map ? 2 : 1);
-                        for (long i = 0; i < count; i++)
-                        {
-                            ReadHead(out byte t, out _);
-                            SkipField(t);
-                        }
-                        break;
-                    }
-                case JceType.StructBegin:
-                    while (true)
-                    {
-                        ReadHead(out byte t, out _);
-                        if (t == JceType.StructEnd)
-                            break;
-                        SkipField(t);
-                    }
-                    break;
-                case JceType.StructEnd: break;
                 case JceType.SimpleList:
                     {
                         ReadHead(out _, out _);

@@ -17,7 +17,6 @@ namespace Wup.Jce
     // Wire types carried in the low four bits of a field's head byte.
     internal static class JceType
     {
-        public const byte Byte = 0, Short = 1, Int = 2, Long = 3, Float = 4, Double = 5, String1 = 6, String4 = 7,
-            Map = 8, List = 9, StructBegin = 10, StructEnd = 11, Zero = 12, SimpleList = 13;
+        public const byte Byte = 0, Short = 1, Int = 2, Long = 3, String1 = 6, String4 = 7, Zero = 12, SimpleList = 13;
     }
 }
