@@ -1,6 +1,4 @@
 // Stand-in for the browser engine CefSharp: no Chromium here; Initialize only records that it was called.
-using System.Collections.Generic;
-
 namespace CefSharp
 {
     public static class Cef
@@ -12,19 +10,11 @@ namespace CefSharp
             IsInitialized = true;
             return true;
         }
-
-        public static void Shutdown()
-        {
-            IsInitialized = false;
-        }
     }
 
     public abstract class CefSettingsBase
     {
         public string CachePath { get; set; }
-        public string Locale { get; set; }
-        public string LogFile { get; set; }
         public string UserAgent { get; set; }
-        public IDictionary<string, string> CefCommandLineArgs { get; } = new Dictionary<string, string>();
     }
 }

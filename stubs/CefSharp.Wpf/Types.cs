@@ -68,13 +68,11 @@ namespace CefSharp
         ControlDown = 1 << 2,
         AltDown = 1 << 3,
         LeftMouseButton = 1 << 4,
-        MiddleMouseButton = 1 << 5,
         RightMouseButton = 1 << 6,
     }
 
     public enum KeyEventType
     {
-        RawKeyDown = 0,
         KeyDown,
         KeyUp,
         Char,
@@ -106,13 +104,11 @@ namespace CefSharp
     public enum MouseButtonType
     {
         Left = 0,
-        Middle,
         Right,
     }
 
     public enum CefErrorCode
     {
-        None = 0,
         TimedOut = -7,
         ConnectionFailed = -104,
         NameNotResolved = -105,

@@ -37,7 +37,7 @@ namespace NamedPipeWrapper
                     pipe.Dispose();
                     return;
                 }
-                var connection = new NamedPipeConnection<TReadWrite, TReadWrite>(0, _pipeName, pipe);
+                var connection = new NamedPipeConnection<TReadWrite, TReadWrite>(pipe);
                 connection.ReceiveMessage += (c, message) => ServerMessage?.Invoke(c, message);
                 connection.Disconnected += c => Disconnected?.Invoke(c);
                 _connection = connection;

@@ -16,10 +16,6 @@ namespace NamedPipeWrapper
     /// <summary>Messages are byte[]: TRead and TWrite must be byte[].</summary>
     public class NamedPipeConnection<TRead, TWrite>
     {
-        public readonly int Id;
-        public string Name { get; }
-        public bool IsConnected => _stream.IsConnected && _closed == 0;
-
         internal event ConnectionEventHandler<TRead, TWrite> Disconnected;
         internal event ConnectionMessageEventHandler<TRead, TWrite> ReceiveMessage;
 
@@ -28,10 +24,8 @@ namespace NamedPipeWrapper
         private readonly CancellationTokenSource _cts = new CancellationTokenSource();
         private int _closed;
 
-        internal NamedPipeConnection(int id, string name, PipeStream stream)
+        internal NamedPipeConnection(PipeStream stream)
         {
-            Id = id;
-            Name = name;
             _stream = stream;
         }
 

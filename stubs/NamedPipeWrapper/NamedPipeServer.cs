@@ -15,7 +15,6 @@ namespace NamedPipeWrapper
         private readonly string _pipeName;
         private readonly List<NamedPipeConnection<TReadWrite, TReadWrite>> _connections = new List<NamedPipeConnection<TReadWrite, TReadWrite>>();
         private CancellationTokenSource _cts;
-        private int _nextId;
 
         public NamedPipeServer(string pipeName)
         {
@@ -57,7 +56,7 @@ namespace NamedPipeWrapper
                         return;
                     continue;
                 }
-                var connection = new NamedPipeConnection<TReadWrite, TReadWrite>(Interlocked.Increment(ref _nextId), _pipeName, pipe);
+                var connection = new NamedPipeConnection<TReadWrite, TReadWrite>(pipe);
                 connection.ReceiveMessage += (c, message) => ClientMessage?.Invoke(c, message);
                 connection.Disconnected += c =>
                 {

@@ -17,12 +17,7 @@ namespace SevenZip
 
     public enum CompressionLevel
     {
-        None,
         Fast,
-        Low,
-        Normal,
-        High,
-        Ultra,
     }
 
     public abstract class SevenZipBase
@@ -57,18 +52,14 @@ namespace SevenZip
     {
         public OutArchiveFormat ArchiveFormat { get; set; } = OutArchiveFormat.Zip;
         public CompressionMode CompressionMode { get; set; } = CompressionMode.Create;
-        public CompressionLevel CompressionLevel { get; set; } = CompressionLevel.Normal;
+        public CompressionLevel CompressionLevel { get; set; } = CompressionLevel.Fast;
         public string TempFolderPath { get; set; }
 
         /// <summary>Packs the directory's contents, paths relative to it, into a new archive; an existing one is replaced.</summary>
         public void CompressDirectory(string directory, string archiveName)
         {
-            var level = CompressionLevel == CompressionLevel.None ? System.IO.Compression.CompressionLevel.NoCompression
-                : CompressionLevel <= CompressionLevel.Low ? System.IO.Compression.CompressionLevel.Fastest
-                : CompressionLevel == CompressionLevel.Ultra ? System.IO.Compression.CompressionLevel.SmallestSize
-                : System.IO.Compression.CompressionLevel.Optimal;
             File.Delete(archiveName);
-            ZipFile.CreateFromDirectory(directory, archiveName, level, false);
+            ZipFile.CreateFromDirectory(directory, archiveName, System.IO.Compression.CompressionLevel.Fastest, false);
         }
     }
 }
