@@ -59,11 +59,14 @@ namespace Tests
         [Fact]
         public void SwitchLoadsTheSavedConfigSets()
         {
-            // What "saveconfig" writes (SaveMultiConfig shows a MessageBox on error, so it cannot run here).
+            // "saveconfig" with a path: the sets written there as the view writes them.
             var path = Path.Combine(Path.GetTempPath(), "DefaultPluginTests_" + Guid.NewGuid().ToString("N") + ".cfg");
-            File.WriteAllText(path, JsonSerializer.Serialize(new EffectConfigList { vConfigs = {
-                new EffectConfig { sConfigKey = "default", vConfig = { new ConfigItem { sKey = "TimeFomrat", sValue = "3" } } },
-                new EffectConfig { sConfigKey = "Second", vConfig = { new ConfigItem { sKey = "ShowDate", sValue = "False" } } } } }));
+            var saved = ParseShipped();
+            saved.items.Single(i => i.key == "TimeFomrat").SetValue("3");
+            saved.SetMultiValue("default", "TimeFomrat", "3");
+            saved.AddMultiList("Second");
+            saved.SetMultiValue("second", "ShowDate", "False");
+            EffectConfigTool.SaveMultiConfig(saved, path, true);
 
             // "switch" with that path, in a view that has parsed its config
             var cfg = ParseShipped();
