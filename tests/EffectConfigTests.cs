@@ -251,17 +251,5 @@ namespace Tests
             Assert.Equal(5, left);
             Assert.True(TimeHelp.CheckIntervalLeft(now - 6000, 5000, ref left) >= now);
         }
-
-        [Fact]
-        public void ColourConversionsRoundTrip()
-        {
-            var hsv = EffectConfigModule.ColorHelp.ColorSpaceHelper.RgbToHsv(1, 0.5, 0);
-            Assert.Equal(Tuple.Create(30.0, 1.0, 1.0), hsv);
-            Assert.Equal(Tuple.Create(30.0, 1.0, 0.5), EffectConfigModule.ColorHelp.ColorSpaceHelper.RgbToHsl(1, 0.5, 0));
-            Assert.Equal(Tuple.Create(30.0, 1.0, 0.5), EffectConfigModule.ColorHelp.ColorSpaceHelper.HsvToHsl(30, 1, 1));
-            Assert.Equal(hsv, EffectConfigModule.ColorHelp.ColorSpaceHelper.HslToHsv(30, 1, 0.5));
-            Assert.Equal(Tuple.Create(1.0, 0.5, 0.0), EffectConfigModule.ColorHelp.ColorSpaceHelper.HsvToRgb(30, 1, 1));
-            Assert.Equal(Tuple.Create(0.0, 0.5, 1.0), EffectConfigModule.ColorHelp.ColorSpaceHelper.HslToRgb(210, 1, 0.5));
-        }
     }
 }

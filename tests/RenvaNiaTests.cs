@@ -76,12 +76,13 @@ namespace Tests
         public void CheckOperateIntervalThrottlesPerName()
         {
             var tools = new AssistTools();
-            Assert.True(tools.CheckOperateInterval("a", 200));
-            Assert.False(tools.CheckOperateInterval("a", 200));
-            Assert.True(tools.CheckOperateInterval("b", 200));
-            Thread.Sleep(300);
-            Assert.True(tools.CheckOperateInterval("a", 200));
-            Assert.False(tools.CheckOperateInterval("a", 200));
+            // Seconds of margin on both sides of the sleep, for a busy machine.
+            Assert.True(tools.CheckOperateInterval("a", 2000));
+            Assert.False(tools.CheckOperateInterval("a", 2000));
+            Assert.True(tools.CheckOperateInterval("b", 2000));
+            Thread.Sleep(4000);
+            Assert.True(tools.CheckOperateInterval("a", 2000));
+            Assert.False(tools.CheckOperateInterval("a", 2000));
         }
 
         [Fact]

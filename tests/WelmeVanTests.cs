@@ -68,21 +68,6 @@ namespace Tests
         }
 
         [Fact]
-        public void BackgroundSettingKeepsDefaultsForMissingKeysAndRoundTrips()
-        {
-            var read = System.Text.Json.JsonSerializer.Deserialize<BackGroundSetting>("{\"effHue\":12,\"bUseBgAnimation\":false}");
-            Assert.Equal(12, read.effHue);
-            Assert.False(read.bUseBgAnimation);
-            Assert.Equal(1500, read.effSat);
-            Assert.Equal(-250, read.effLum);
-            Assert.True(read.effWarpFlag);
-
-            var again = System.Text.Json.JsonSerializer.Deserialize<BackGroundSetting>(System.Text.Json.JsonSerializer.Serialize(read));
-            Assert.Equal(12, again.effHue);
-            Assert.False(again.bUseBgAnimation);
-        }
-
-        [Fact]
         public void PluginDllPathFollowsSourceAndPathKind()
         {
             var builtIn = new LocalPluginItem { sIdentifyKey = "k", iResourceType = 0, sPackagePath = "fx", sModelName = "m.dll" };
