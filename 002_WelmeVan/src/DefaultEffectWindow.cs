@@ -28,7 +28,8 @@ namespace WelmeVan
 
         public DefaultEffectWindow(string guid, int monitorIndex)
         {
-            _guid = guid ?? "";
+            // The effect modules keep one view per guid: an empty one (single-process mode) gets a new one.
+            _guid = string.IsNullOrEmpty(guid) ? Guid.NewGuid().ToString("N") : guid;
             _monitorIndex = monitorIndex;
             WindowStyle = WindowStyle.None;
             ResizeMode = ResizeMode.NoResize;

@@ -1502,6 +1502,10 @@ namespace WelmeVan
                 {
 
                     string sdesignPath = refreshDesign.strPath.ToLower();
+                    if (refreshDesign.sEffectName == "DefaultPluginModule_v1.0")
+                    {
+                        refreshDesign.sEffectName = "DefaultEffectModule_v1.0";
+                    }
                     if (vExitsDesignPath.ContainsKey(sdesignPath))
                     {
                         foreach (var v in vLocalDesignList)

@@ -1,3 +1,4 @@
+using CydeRel;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -45,9 +46,7 @@ namespace WelmeVan
             _vm.LocalDesignCollectionView.GroupDescriptions.Add(new PropertyGroupDescription("sGroup"));
             _vm.LocalDesignCollectionView.SortDescriptions.Add(new SortDescription("lCreateTime", ListSortDirection.Descending));
             _vm.LocalDesignList = LocalDesignList;
-            _vm.LocalPluginGroupCollectionView = CollectionViewSource.GetDefaultView(_vm.vLocalPluginGroupList);
             _vm.wallpaperWebSite = WebSiteTab;
-            _vm.analyWebsite = new AnalyzeWebsit();
 
             BgImage.Effect = _effect;
             RefreshBackground();
@@ -55,13 +54,26 @@ namespace WelmeVan
 
             InitNotifyIcon();
 
-            // Settings and lists are written while a change is newer than the last save.
+            // Settings and lists are written while a change is newer than the last save; the home
+            // page loads again every RefreshMainPageSpan, and the image library's browser, hidden
+            // longer than CloseDonwloadPageMaxTick, is released.
             _saveTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(5) };
             _saveTimer.Tick += (s, e) =>
             {
                 if (_vm._lastChangeTick > _vm._lastSaveTick)
                 {
                     _vm.SaveLastConfig();
+                }
+                ulong now = TimeHelp.GetTickCount64();
+                if (_vm.RefreshMainPage != 0 && now - _vm.RefreshMainPage > _vm.RefreshMainPageSpan)
+                {
+                    _vm.RefreshMainPage = now;
+                    _vm.MainPage?.RefreshMainPage();
+                }
+                if (_vm.CloseDonwloadPageTick != 0 && now - _vm.CloseDonwloadPageTick > _vm.CloseDonwloadPageMaxTick)
+                {
+                    _vm.CloseDonwloadPageTick = 0;
+                    WebSiteTab.Release();
                 }
             };
             _saveTimer.Start();
@@ -212,7 +224,7 @@ namespace WelmeVan
 
         /// <summary>
         /// Dropped folders are scanned for videos and design packs; dropped videos join the video
-        /// list, design packs are installed, images join the local wallpapers.
+        /// list, design packs are installed.
         /// </summary>
         private void Window_Drop(object sender, DragEventArgs e)
         {
@@ -225,7 +237,6 @@ namespace WelmeVan
                 List<string> folders = new List<string>();
                 List<string> videos = new List<string>();
                 List<string> designs = new List<string>();
-                List<string> images = new List<string>();
                 foreach (var path in paths)
                 {
                     if (Directory.Exists(path))
@@ -243,12 +254,6 @@ namespace WelmeVan
                         case ".ckdesign":
                             designs.Add(path);
                             break;
-                        case ".jpg":
-                        case ".jpeg":
-                        case ".png":
-                        case ".bmp":
-                            images.Add(path);
-                            break;
                     }
                 }
                 if (folders.Count > 0)
@@ -265,16 +270,6 @@ namespace WelmeVan
                 if (designs.Count > 0)
                 {
                     _vm.RunInsertDesign(designs);
-                }
-                if (images.Count > 0)
-                {
-                    Task.Run(() =>
-                    {
-                        foreach (var image in images)
-                        {
-                            _vm.AddLocalWallpaper(image);
-                        }
-                    });
                 }
             }
             catch (Exception ex)

@@ -628,7 +628,8 @@ namespace WelmeVan
             {
                 // Single-process mode: the window is placed on the desktop only when it is
                 // created, and later runs reuse it and show it again. Within this class sGuid is
-                // assigned only when a service is created, so here it may still be empty.
+                // assigned only when a service is created, so here it may still be empty; the
+                // window then makes its own.
                 if (effectWindow == null)
                 {
                     effectWindow = new DefaultEffectWindow(sGuid, iMonitorIndex);

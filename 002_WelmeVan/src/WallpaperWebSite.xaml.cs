@@ -1,3 +1,4 @@
+using CydeRel;
 using System;
 using System.IO;
 using System.Windows;
@@ -21,15 +22,29 @@ namespace WelmeVan
         public void Show()
         {
             Visibility = Visibility.Visible;
+            MainVM.Instance.CloseDonwloadPageTick = 0;
             if (!_loaded)
             {
                 RefreshImgLib();
             }
         }
 
+        /// <summary>
+        /// From now MainWindow's timer counts the time hidden (CloseDonwloadPageTick).
+        /// </summary>
         public void Hide()
         {
             Visibility = Visibility.Collapsed;
+            MainVM.Instance.CloseDonwloadPageTick = TimeHelp.GetTickCount64();
+        }
+
+        /// <summary>
+        /// Frees the page; the next Show loads it again.
+        /// </summary>
+        public void Release()
+        {
+            Browser.Load("about:blank");
+            _loaded = false;
         }
 
         public void RefreshImgLib()

@@ -29,6 +29,7 @@ namespace EffectModules
                 _media.Play();
             };
             Content = _media;
+            Refresh();
         }
 
         protected override void Start()
