@@ -123,6 +123,12 @@ namespace RalvaZa
                     case PrimaryPackType.PluginLoad:
                         {
                             var info = Wup.WupHelper.ByteToResp<PluginLoadInfo>(data);
+                            // The effect's command is a config for the plugin only when it names one
+                            // (a design's .cfg, as ConfigEffectView.Load tells them apart).
+                            if (info.sCommand == null || !info.sCommand.EndsWith(".cfg", StringComparison.OrdinalIgnoreCase))
+                            {
+                                info.sCommand = "";
+                            }
                             lock (_plugins)
                             {
                                 if (info.bPowerOn)
@@ -163,14 +169,7 @@ namespace RalvaZa
             try
             {
                 string dir = sPluginGroupPath + "\\" + key;
-                List<PluginLoadInfo> plugins;
-                lock (_plugins)
-                {
-                    plugins = _plugins.Values.ToList();
-                }
-                Directory.CreateDirectory(dir);
-                File.WriteAllText(dir + "\\pluginlist.cfg", System.Text.Json.JsonSerializer.Serialize(plugins));
-                foreach (var it in plugins)
+                foreach (var it in WritePluginList(dir + "\\pluginlist.cfg"))
                 {
                     _host.SavePluginConfig(it.sKey, dir + "\\" + it.sKey + ".cfg");
                 }
@@ -184,8 +183,39 @@ namespace RalvaZa
             return answer;
         }
 
+        /// <summary>
+        /// Writes the running plugins as the JSON list of PluginLoadInfo that SwitchPluginGroup and
+        /// RunDesign read, and returns them.
+        /// </summary>
+        List<PluginLoadInfo> WritePluginList(string file)
+        {
+            List<PluginLoadInfo> plugins;
+            lock (_plugins)
+            {
+                plugins = _plugins.Values.ToList();
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, System.Text.Json.JsonSerializer.Serialize(plugins));
+            return plugins;
+        }
+
+        /// <summary>
+        /// A design that keeps its plugins first gets the running ones in plugin\pluginList.cfg
+        /// beside its design.cfg.
+        /// </summary>
         void OnRefreshDesign(string designPath, EffectDesign design)
         {
+            if (design.bSavePlugin)
+            {
+                try
+                {
+                    WritePluginList(Path.GetDirectoryName(designPath) + "\\plugin\\pluginList.cfg");
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.LogError(ex.Message);
+                }
+            }
             design.strPath = designPath;
             Send(design, PrimaryPackType.RefreshDesign);
         }

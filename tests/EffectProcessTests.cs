@@ -91,8 +91,15 @@ namespace Tests
 
             _service.SetNewEffect("", "c:\\img\\a.png");
             Assert.Equal("switch c:\\img\\a.png 1", NextCall());
-            _service.RunPlugin(new LocalPluginItem { sIdentifyKey = "DefaultPluginModule_v1.0", sPackagePath = "C:\\Plugins", sModelName = "DefaultPluginModule.dll" }, true);
-            Assert.Equal("plugin DefaultPluginModule_v1.0 c:\\plugins\\defaultpluginmodule.dll c:\\img\\a.png True True", NextCall());
+            var clock = new LocalPluginItem { sIdentifyKey = "DefaultPluginModule_v1.0", sPackagePath = "C:\\Plugins", sModelName = "DefaultPluginModule.dll" };
+            // An image is no config for the plugin: it gets an empty command.
+            _service.RunPlugin(clock, true);
+            Assert.Equal("plugin DefaultPluginModule_v1.0 c:\\plugins\\defaultpluginmodule.dll  True True", NextCall());
+            // A design's .cfg is.
+            _service.SetNewEffect("", "c:\\designs\\d1\\config.cfg");
+            Assert.Equal("switch c:\\designs\\d1\\config.cfg 1", NextCall());
+            _service.RunPlugin(clock, true);
+            Assert.Equal("plugin DefaultPluginModule_v1.0 c:\\plugins\\defaultpluginmodule.dll c:\\designs\\d1\\config.cfg True True", NextCall());
 
             _server.Stop();
             Assert.True(ended.Wait(5000));
@@ -133,20 +140,43 @@ namespace Tests
             Assert.False(string.IsNullOrEmpty(answer.sInfo));
         }
 
+        /// <summary>
+        /// Exports the design at &lt;dir&gt;\name\design.cfg and waits for its own RefreshDesign (every
+        /// export of the test run reaches every live client).
+        /// </summary>
+        RefreshDesignProtocol ExportDesign(string name, bool bSavePlugin)
+        {
+            string path = Path.Combine(_dir, name, "design.cfg");
+            EffectConfigEvent.Instance.RefhreshDesign(path, new EffectDesign { sName = name, sEffectName = "VideoEffectModule_v1.0", sConfigFile = "config.cfg", lCreatTime = 42, bSavePlugin = bSavePlugin, iEnergyLevel = 1 });
+            RefreshDesignProtocol design;
+            do
+            {
+                design = NextAnswer<RefreshDesignProtocol>(PrimaryPackType.RefreshDesign);
+            } while (design.strPath != path);
+            return design;
+        }
+
         [Fact]
-        public void DesignExportArrivesAsRefreshDesign()
+        public void DesignExportArrivesAsRefreshDesignAndKeepsTheRunningPlugins()
         {
             Connect(false);
-            EffectConfigEvent.Instance.RefhreshDesign("c:\\designs\\d1\\design.cfg", new EffectDesign { sName = "d1", sEffectName = "VideoEffectModule_v1.0", sConfigFile = "config.cfg", lCreatTime = 42, bSavePlugin = true, iEnergyLevel = 1 });
+            _service.RunPlugin(new LocalPluginItem { sIdentifyKey = "clock", sPackagePath = "C:\\p", sModelName = "clock.dll" }, true);
+            Assert.StartsWith("plugin clock", NextCall());
 
-            var design = NextAnswer<RefreshDesignProtocol>(PrimaryPackType.RefreshDesign);
-            Assert.Equal("c:\\designs\\d1\\design.cfg", design.strPath);
+            var design = ExportDesign("d1", true);
             Assert.Equal("d1", design.sName);
             Assert.Equal("VideoEffectModule_v1.0", design.sEffectName);
             Assert.Equal("config.cfg", design.sConfigFile);
             Assert.Equal(42, design.lCreatTime);
             Assert.True(design.bSavePlugin);
             Assert.Equal(1, design.iEnergyLevel);
+            // Read back as MonitorEffectInfo.RunDesign reads it.
+            var list = System.Text.Json.JsonSerializer.Deserialize<List<PluginLoadInfo>>(File.ReadAllText(Path.GetDirectoryName(design.strPath) + "\\plugin\\pluginList.cfg"));
+            Assert.Equal("clock", Assert.Single(list).sKey);
+            Assert.True(list[0].bPowerOn);
+
+            design = ExportDesign("d2", false);
+            Assert.False(File.Exists(Path.GetDirectoryName(design.strPath) + "\\plugin\\pluginList.cfg"));
         }
     }
 }

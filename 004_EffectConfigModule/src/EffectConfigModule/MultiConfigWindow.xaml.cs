@@ -1,7 +1,8 @@
 // The config window of an effect: one control per config item, the multi-config sets and reset commands of
-// EffectConfigInfo, and saving the current settings as a design.
+// EffectConfigInfo, the saved config files it rotates through, and saving the current settings as a design.
 using System;
 using System.ComponentModel;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using CydeRel;
@@ -24,6 +25,7 @@ namespace EffectConfigModule
             foreach (var item in _effectConfig.items)
                 item.PropertyChanged += OnItemChanged;
             DataContext = effectConfig;
+            AutoSwitch.IsChecked = effectConfig.effectAutoSwitchConfig == 1;
         }
 
         /// <summary>A changed value goes into the set in use and on to the effect.</summary>
@@ -76,10 +78,51 @@ namespace EffectConfigModule
             }
             var folder = _effectConfig.effectName + "_" + DateTime.Now.ToString("yyyyMMddHHmmss");
             if (_effectConfig.isMultiConfigs)
-                EffectConfigTool.SaveDesignMulti(_effectConfig, folder, DesignName.Text, DesignDesc.Text);
+                EffectConfigTool.SaveDesignMulti(_effectConfig, folder, DesignName.Text, DesignDesc.Text, bSavePlugin: SavePlugin.IsChecked == true);
             else
-                EffectConfigTool.SaveDesign(_effectConfig, folder, DesignName.Text, DesignDesc.Text);
+                EffectConfigTool.SaveDesign(_effectConfig, folder, DesignName.Text, DesignDesc.Text, bSavePlugin: SavePlugin.IsChecked == true);
             DesignState.Text = "Saved: " + PathHelp.GetDesignPath(folder);
+        }
+
+        /// <summary>The current settings as a new file in effectConfigFolder, saved as the effect's kind saves them.</summary>
+        void SaveConfigFile_Click(object sender, RoutedEventArgs e)
+        {
+            var path = Path.Combine(_effectConfig.effectConfigFolder, DateTime.Now.ToString("yyyyMMddHHmmss") + ".cfg");
+            if (_effectConfig.isMultiConfigs)
+                EffectConfigTool.SaveMultiConfig(_effectConfig, path);
+            else
+                EffectConfigTool.SaveConfig(_effectConfig, path);
+            _effectConfig.AddConfigPath(path);
+        }
+
+        void LoadConfigFile_Click(object sender, RoutedEventArgs e)
+        {
+            if (ConfigFiles.SelectedItem is EffectConfigFileInfo file)
+                _effectConfig.SelectConfigPath(file.index, true);
+        }
+
+        void DeleteConfigFile_Click(object sender, RoutedEventArgs e)
+        {
+            if (!(ConfigFiles.SelectedItem is EffectConfigFileInfo file))
+                return;
+            try
+            {
+                _effectConfig.DeleteConfig(file.index);
+            }
+            catch (Exception ex)
+            {
+                System.Windows.MessageBox.Show(this, ex.Message);
+            }
+        }
+
+        /// <summary>Starting needs a file in the list; the box shows whether the rotation runs.</summary>
+        void AutoSwitch_Click(object sender, RoutedEventArgs e)
+        {
+            if (AutoSwitch.IsChecked == true)
+                _effectConfig.StartSwtich();
+            else
+                _effectConfig.StopSwtich();
+            AutoSwitch.IsChecked = _effectConfig.effectAutoSwitchConfig == 1;
         }
     }
 
