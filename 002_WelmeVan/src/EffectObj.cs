@@ -137,11 +137,14 @@ namespace WelmeVan
         public bool IsPipeConnected() { return _bPipeConnected; }
         private void RunEffectClient()
         {
-            // Both Start and the disconnect handler can call this, so the flag keeps two launch
-            // attempts from overlapping.
-            if (_tryRuning)
-                return;
-            _tryRuning = true;
+            // Both Start and the disconnect handler can call this, so the flag, checked and set
+            // under a lock, keeps two launch attempts from overlapping.
+            lock (this)
+            {
+                if (_tryRuning)
+                    return;
+                _tryRuning = true;
+            }
             Mutex mutex = null;
 
             //第一重保险
@@ -150,11 +153,12 @@ namespace WelmeVan
             {
                 // The mutex named with this guid exists while an earlier client for this monitor
                 // is still alive, so a new one is launched only once it is gone. Each pass kills
-                // the tracked process or, if that one has already exited, waits 2 s; after 3
-                // passes the loop gives up without launching.
+                // the tracked process or, if there is none or it has already exited, waits 2 s;
+                // after 3 passes the loop gives up without launching.
                 if (Mutex.TryOpenExisting("____MUTEX_RalvaZa_EXE_NAMEPIPE_" + _guid + "__", out mutex))
                 {
-                    if (!(_effectProcess?.HasExited ?? false))
+                    mutex.Dispose();
+                    if (!(_effectProcess?.HasExited ?? true))
                     {
                         _effectProcess?.Kill();
                         _effectProcess?.WaitForExit(1000);
@@ -218,8 +222,8 @@ namespace WelmeVan
                     break;
                 }
             }
-            // A failed launch leaves _effectProcess null.
-            if (_effectProcess == null)
+            // A failed launch leaves _effectProcess null; giving up leaves counter at 3.
+            if (_effectProcess == null || counter >= 3)
             {
                 LogHelper.LogError($"start process failed");
             }

@@ -79,12 +79,12 @@ namespace WelmeVan
 
 		#region 成员函数
 		/// <summary>
-		/// The address is lowercased before hashing, so addresses differing only in case share one
-		/// local folder.
+		/// The address of the repository being synced is lowercased before hashing, so addresses
+		/// differing only in case share one local folder.
 		/// </summary>
 		public string GetStringMd5()
 		{
-			string adress = GitAdress.ToLower();
+			string adress = CurGitAddress.ToLower();
 			return AssistTools.Instance.GetStringMd5(adress).ToLower();
 		}
 
@@ -144,11 +144,11 @@ namespace WelmeVan
 			}
 
 			GitSyncError = false;
-			// When git is missing, act is not invoked at all.
 			if(!MainVM.Instance.ExistGit)
 			{
 				GitSyncError = true;
 				CurSyncInfo = "请先安装Git软件, 才能同步壁纸设计, 成功安装后, 需要重启软件";
+				act?.Invoke(false);
 				return;
 			}
 

@@ -55,8 +55,7 @@ namespace WelmeVan
                     if (vPlugins.ContainsKey(filePath) == true)
                         return vPlugins[filePath];
 
-                    // Load and reflection errors are swallowed here without logging and give null.
-                    // Only errors outside this block reach the log below.
+                    // Load and reflection errors are logged here and give null.
                     try
                     {
                         var asm = System.Reflection.Assembly.LoadFrom(filePath);
@@ -67,7 +66,7 @@ namespace WelmeVan
                             if (temp.Name != "EffectViewImpl")
                                 continue;
                             // GetMethod throws if the name is overloaded, and the inner catch
-                            // turns that into a null result.
+                            // logs that and turns it into a null result.
                             var createViewMethod = temp.GetMethod("CreateView");
                             var notifyMethod = temp.GetMethod("NotifyEffect");
 
@@ -85,8 +84,9 @@ namespace WelmeVan
 
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        RenvaNia.LogHelper.LogError("load plugin exception message:" + ex.Message);
                     }
                 }
 

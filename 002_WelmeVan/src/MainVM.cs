@@ -319,7 +319,7 @@ namespace WelmeVan
         }
         public bool IsExistVideoItem(string path)
         {
-            return vExitsVideoList.ContainsKey(path) && string.IsNullOrEmpty(vExitsVideoList[path].sDuration);
+            return vExitsVideoList.ContainsKey(path) && !string.IsNullOrEmpty(vExitsVideoList[path].sDuration);
         }
         public bool IsNeedScanVideoItem(string path)
         {
@@ -519,7 +519,19 @@ namespace WelmeVan
                 }
 
                 var json = new EffectDesignJson();
-                json = Newtonsoft.Json.JsonConvert.DeserializeObject<EffectDesignJson>(sJsonString);
+                try
+                {
+                    json = Newtonsoft.Json.JsonConvert.DeserializeObject<EffectDesignJson>(sJsonString);
+                }
+                catch (Exception ex)
+                {
+                    RenvaNia.LogHelper.LogError(ex.Message.ToString());
+                    json = null;
+                }
+                if (json == null)
+                {
+                    return null;
+                }
                 if (json.sEffectName == "DefaultPluginModule_v1.0")
                 {
                     json.sEffectName = "DefaultEffectModule_v1.0";
@@ -682,7 +694,19 @@ namespace WelmeVan
 
                         var json = new LocalPluginJson();
 
-                        json = Newtonsoft.Json.JsonConvert.DeserializeObject<LocalPluginJson>(sJsonString);
+                        try
+                        {
+                            json = Newtonsoft.Json.JsonConvert.DeserializeObject<LocalPluginJson>(sJsonString);
+                        }
+                        catch (Exception ex)
+                        {
+                            RenvaNia.LogHelper.LogError(ex.Message.ToString());
+                            json = null;
+                        }
+                        if (json == null)
+                        {
+                            continue;
+                        }
 
                         string tmpIdentifyKey = json.sIdentifyKey;
 
@@ -1358,70 +1382,13 @@ namespace WelmeVan
 
                 Thread th = new Thread(new ParameterizedThreadStart((obj) =>
                 {
-                    var dir = Path.GetDirectoryName(sNewUpdataFilePath);
-                    if (!Directory.Exists(dir))
-                        Directory.CreateDirectory(dir);
-                    if (File.Exists(sNewUpdataFilePath))
+                    try
                     {
-                        if (AssistTools.Instance.GetFileMd5(sNewUpdataFilePath) == sNewUpdataMd5)
+                        var dir = Path.GetDirectoryName(sNewUpdataFilePath);
+                        if (!Directory.Exists(dir))
+                            Directory.CreateDirectory(dir);
+                        if (File.Exists(sNewUpdataFilePath))
                         {
-                            bUpdataing = false;
-                            bUpdataingDownFinish = true;
-                            RunUpdataExe();
-                            return;
-                        }
-                        else
-                        {
-                            File.Delete(sNewUpdataFilePath);
-                        }
-                    }
-
-                    string sRefer = "";
-                    var index = sNewUpdataUrl.IndexOf("/", 8);
-                    if (index != -1)
-                    {
-                        sRefer = sNewUpdataUrl.Substring(0, index);
-                    }
-                    else
-                    {
-                        sRefer = sNewUpdataUrl;
-                    }
-
-                    var wc = (HttpWebRequest)WebRequest.Create(sNewUpdataUrl);
-                    wc.Method = "Get";
-                    wc.Timeout = 500;
-                    wc.ContentType = "application/x-www-form-urlencoded";
-                    wc.Accept = "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
-                    wc.UserAgent = "Mozilla/5.0 (Windows; U; Windows NT 5.2; zh-CN; rv:1.9.2.8) Gecko/20100722 Firefox/3.6.8";
-                    wc.Referer = sRefer;
-                    //获取服务器响应
-                    var respone = wc.GetResponse();
-                    iDownMax = respone.ContentLength;
-                    System.Threading.ThreadPool.QueueUserWorkItem(
-                        new WaitCallback((o) =>
-                        {
-                            using (var responseStream = respone.GetResponseStream())
-                            {
-                                using (var fs = new FileStream(sNewUpdataFilePath, System.IO.FileMode.Create))
-                                {
-                                    long count = 0;
-                                    var buffer = new byte[1024];
-                                    int length = responseStream.Read(buffer, 0, buffer.Length);
-                                    while (length > 0)
-                                    {
-                                        fs.Write(buffer, 0, length);
-                                        count += length;
-                                        iDownCur = count;
-                                        length = responseStream.Read(buffer, 0, buffer.Length);
-                                    }
-                                    responseStream.Close();
-                                    fs.Close();
-                                    responseStream.Dispose();
-                                    fs.Dispose();
-                                }
-                            }
-
-
                             if (AssistTools.Instance.GetFileMd5(sNewUpdataFilePath) == sNewUpdataMd5)
                             {
                                 bUpdataing = false;
@@ -1431,17 +1398,96 @@ namespace WelmeVan
                             }
                             else
                             {
-                                bUpdataing = false;
-                                bUpdataingDownFinish = false;
-                                _ = Application.Current.Dispatcher.InvokeAsync(() =>
-                                {
-                                    MessageBox.Show("下载更新失败.");
-                                });
-
+                                File.Delete(sNewUpdataFilePath);
                             }
-                        }), (object)null);
+                        }
+
+                        string sRefer = "";
+                        var index = sNewUpdataUrl.IndexOf("/", 8);
+                        if (index != -1)
+                        {
+                            sRefer = sNewUpdataUrl.Substring(0, index);
+                        }
+                        else
+                        {
+                            sRefer = sNewUpdataUrl;
+                        }
+
+                        var wc = (HttpWebRequest)WebRequest.Create(sNewUpdataUrl);
+                        wc.Method = "Get";
+                        wc.Timeout = 500;
+                        wc.ContentType = "application/x-www-form-urlencoded";
+                        wc.Accept = "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
+                        wc.UserAgent = "Mozilla/5.0 (Windows; U; Windows NT 5.2; zh-CN; rv:1.9.2.8) Gecko/20100722 Firefox/3.6.8";
+                        wc.Referer = sRefer;
+                        //获取服务器响应
+                        var respone = wc.GetResponse();
+                        iDownMax = respone.ContentLength;
+                        System.Threading.ThreadPool.QueueUserWorkItem(
+                            new WaitCallback((o) =>
+                            {
+                                try
+                                {
+                                    using (var responseStream = respone.GetResponseStream())
+                                    {
+                                        using (var fs = new FileStream(sNewUpdataFilePath, System.IO.FileMode.Create))
+                                        {
+                                            long count = 0;
+                                            var buffer = new byte[1024];
+                                            int length = responseStream.Read(buffer, 0, buffer.Length);
+                                            while (length > 0)
+                                            {
+                                                fs.Write(buffer, 0, length);
+                                                count += length;
+                                                iDownCur = count;
+                                                length = responseStream.Read(buffer, 0, buffer.Length);
+                                            }
+                                            responseStream.Close();
+                                            fs.Close();
+                                            responseStream.Dispose();
+                                            fs.Dispose();
+                                        }
+                                    }
 
 
+                                    if (AssistTools.Instance.GetFileMd5(sNewUpdataFilePath) == sNewUpdataMd5)
+                                    {
+                                        bUpdataing = false;
+                                        bUpdataingDownFinish = true;
+                                        RunUpdataExe();
+                                        return;
+                                    }
+                                    else
+                                    {
+                                        bUpdataing = false;
+                                        bUpdataingDownFinish = false;
+                                        _ = Application.Current.Dispatcher.InvokeAsync(() =>
+                                        {
+                                            MessageBox.Show("下载更新失败.");
+                                        });
+
+                                    }
+                                }
+                                catch (Exception)
+                                {
+                                    bUpdataing = false;
+                                    bUpdataingDownFinish = false;
+                                    _ = Application.Current.Dispatcher.InvokeAsync(() =>
+                                    {
+                                        MessageBox.Show("下载更新失败.");
+                                    });
+                                }
+                            }), (object)null);
+                    }
+                    catch (Exception)
+                    {
+                        bUpdataing = false;
+                        bUpdataingDownFinish = false;
+                        _ = Application.Current.Dispatcher.InvokeAsync(() =>
+                        {
+                            MessageBox.Show("下载更新失败.");
+                        });
+                    }
                 }))
                 {
                     IsBackground = true
@@ -2450,9 +2496,10 @@ namespace WelmeVan
                          SevenZip.SevenZipBase.SetLibraryPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "7z.dll"));
                      }
 
-                     SevenZip.SevenZipExtractor extractor = new SevenZip.SevenZipExtractor(sZipFilePath);
-                     extractor.ExtractArchive(sExtractPath);
-                     extractor.Dispose();
+                     using (SevenZip.SevenZipExtractor extractor = new SevenZip.SevenZipExtractor(sZipFilePath))
+                     {
+                         extractor.ExtractArchive(sExtractPath);
+                     }
 
                      act?.Invoke(true);
                  }
@@ -3097,10 +3144,16 @@ namespace WelmeVan
         public static BitmapSource GetThumbnailByPath(string filePath)
         {
             var shellFile = Microsoft.WindowsAPICodePack.Shell.ShellFile.FromFilePath(filePath);
-            BitmapSource bmp = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(new System.Drawing.Bitmap(shellFile.Thumbnail.ExtraLargeBitmap).GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            using var thumb = shellFile.Thumbnail.ExtraLargeBitmap;
+            using var bitmap = new System.Drawing.Bitmap(thumb);
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            BitmapSource bmp = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
             shellFile.Dispose();
             return bmp;
         }
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        static extern bool DeleteObject(IntPtr hObject);
         public static BitmapImage ConvImage(string value, int limit = 0)
         {
             if (string.IsNullOrEmpty(value))
@@ -4495,6 +4548,10 @@ namespace WelmeVan
                     if (!reWrite)
                     {
                         todosth?.Invoke(downPath);
+                        lock (_downloading)
+                        {
+                            _downloading.Remove(tmpUrl);
+                        }
                         return;
                     }
                     File.Delete(downPath);
@@ -4576,7 +4633,7 @@ namespace WelmeVan
             }
             if (Directory.Exists(sInstallPath))
             {
-                Directory.Delete(sInstallPath);
+                Directory.Delete(sInstallPath, true);
             }
             ExtractorPack(designFile, sInstallPath, (succend) =>
                {
@@ -4615,7 +4672,7 @@ namespace WelmeVan
                 {
                     string sPath = vv.ToLower();
                     FileInfo fi = new FileInfo(sPath);
-                    if (fi.Attributes == FileAttributes.Directory)
+                    if ((fi.Attributes & FileAttributes.Directory) == FileAttributes.Directory)
                     {
                         folder.Add(sPath);
 

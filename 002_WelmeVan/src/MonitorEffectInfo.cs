@@ -746,15 +746,16 @@ namespace WelmeVan
         /// <summary>
         ///停止当前效果
         /// </summary>
-        public void StopEffect()
+        public void StopEffect(bool stopAutoSwitch = true)
         {
-            // Multi-process mode also ends automatic switching. It calls Stop rather than
-            // StopServer, so the service stays alive and the next RunEffect reuses it.
+            // Multi-process mode also ends automatic switching, unless the effect is only stopped
+            // to be started again with another item. It calls Stop rather than StopServer, so the
+            // service stays alive and the next RunEffect reuses it.
             // Single-process mode only stops and hides the window and leaves auto-switching as it
             // is.
             if (bMultiprocess)
             {
-                if (bStartAutoSwitch)
+                if (stopAutoSwitch && bStartAutoSwitch)
                 {
                     StopAutoSwitch();
                 }
@@ -925,7 +926,7 @@ namespace WelmeVan
                 {
                     //还原之前的插件配置
                     SwitchDesignByPluginList(DefaultPluginDesign, null);
-                    StopEffect();
+                    StopEffect(false);
                     bStartEffect = false;
                     sVideoPath = "";
                     sConfigInfo = "";
@@ -1013,7 +1014,7 @@ namespace WelmeVan
                 {
                     //还原之前的插件配置
                     SwitchDesignByPluginList(DefaultPluginDesign, null);
-                    StopEffect();
+                    StopEffect(false);
                     bStartEffect = false;
                     sVideoPath = it.sPath;
                     sConfigInfo = it.sPath;
@@ -1100,12 +1101,12 @@ namespace WelmeVan
                 {
                     //还原之前的插件配置
                     SwitchDesignByPluginList(DefaultPluginDesign, null);
-                    StopEffect();
+                    StopEffect(false);
                     bStartEffect = false;
                     sVideoPath = "";
                     sConfigInfo = path;
                 }
-                iPlayType = 0;
+                iPlayType = 4;
                 sPlayName = System.IO.Path.GetFileNameWithoutExtension(path);
                 iUserDesignId = 0;
                 sUserDesignPath = "";
@@ -1175,7 +1176,7 @@ namespace WelmeVan
                 {
                     //还原之前的插件配置
                     SwitchDesignByPluginList(DefaultPluginDesign, null);
-                    StopEffect();
+                    StopEffect(false);
                     bStartEffect = false;
                     sVideoPath = "";
                     sConfigInfo = "";
@@ -1226,7 +1227,7 @@ namespace WelmeVan
                     if (bStartEffect)
                     {
                         bStartEffect = false;
-                        StopEffect();
+                        StopEffect(false);
                     }
                     sWebPath = it.EffectPath;
                     sWebInfo = webInfoString;
@@ -1347,7 +1348,8 @@ namespace WelmeVan
                     sConfigInfo = it.sConfigPath;
                     // Not running: the flag is set and this monitor goes to MainVM.UpdataMoitor.
                     // When the service later raises RunEffectSuccend, RunLastPluginList applies
-                    // PluginDesign as long as iUserDesignId is non-zero.
+                    // PluginDesign as long as iUserDesignId is non-zero and the design has a
+                    // plugin list.
                     if (!bStartEffect)
                     {
                         bStartEffect = !bStartEffect;
@@ -1374,6 +1376,8 @@ namespace WelmeVan
                         }
                         else if (sCurIdentifyKey.IndexOf("WebEffectModule_v1.0", StringComparison.CurrentCultureIgnoreCase) != -1)
                         {
+                            // The web module takes sWebInfo, as in RunEffect.
+                            SwitchEffectDll(sWebInfo);
                         }
                         else
                         {
@@ -1504,19 +1508,18 @@ namespace WelmeVan
                         {
                             // The image is switched in place only when an effect is running and it
                             // is neither the web nor the video module. Otherwise it is started
-                            // through RunStaticImage. Both calls act on
-                            // MainVM.Instance.curMonitorEffectSetting.
+                            // through RunStaticImage.
                             if (bStartEffect
                               && -1 == sCurIdentifyKey.IndexOf("WebEffectModule", StringComparison.CurrentCultureIgnoreCase)
                               && -1 == sCurIdentifyKey.IndexOf("VideoEffectModule", StringComparison.CurrentCultureIgnoreCase)
                               )
                             {
                                 string strFile = it.Command;
-                                MainVM.Instance.curMonitorEffectSetting.SwitchEffect(strFile, 1);
+                                SwitchEffect(strFile, 1);
                             }
                             else
                             {
-                                MainVM.Instance.curMonitorEffectSetting.RunStaticImage(it.Command);
+                                RunStaticImage(it.Command);
                             }
                             sCurPlayListKey = it.EffectKey;
                             sCurPlayListName = it.EffectName;
@@ -1752,10 +1755,10 @@ namespace WelmeVan
         /// </summary>
         public void RunLastPluginList()
         {
-            // A design (non-zero iUserDesignId) reapplies PluginDesign in the background.
-            // Otherwise only plugins marked on are sent again, and plugins marked off are not sent
-            // at all.
-            if (iUserDesignId != 0)
+            // A design (non-zero iUserDesignId) with a plugin list reapplies PluginDesign in the
+            // background. Otherwise only plugins marked on are sent again, and plugins marked off
+            // are not sent at all.
+            if (iUserDesignId != 0 && bHavePluginInfo)
             {
                 SwitchDesignByPluginList(PluginDesign);
                 return;
@@ -1865,6 +1868,7 @@ namespace WelmeVan
             }
             catch (Exception ex)
             {
+                LogHelper.LogError(ex.Message.ToString());
             }
         }
     }

@@ -266,7 +266,9 @@ namespace WelmeVan
         {
             var slider = this._sliderKeying = (System.Windows.Controls.Slider)sender;
             // Up/Left step down and Down/Right step up. One step happens at once, and the timer
-            // keeps stepping in the same direction while the key is held.
+            // keeps stepping in the same direction while the key is held; key repeats add none.
+            if (e.IsRepeat)
+                return;
             if (e.Key == Key.Up || e.Key == Key.Left)
             {
                 if (slider.Value > slider.Minimum)

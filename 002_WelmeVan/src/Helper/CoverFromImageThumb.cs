@@ -89,7 +89,7 @@ namespace WelmeVan.Helper
 
                 string strThumbPath = GetThumbnailMd5Path(lowpath);
 
-                ShellFile shellFile = ShellFile.FromFilePath(filepath);
+                using ShellFile shellFile = ShellFile.FromFilePath(filepath);
 
                 if (shellFile == null)
                 {
