@@ -25,9 +25,11 @@ namespace WelmeVan
 			Back.Effect = _effect;
 			_effect.Refracton = 20;
 
-			// Ticks every 60 ms once the window has loaded and drives the shader animation.
+			// Ticks every 60 ms once the window has loaded and drives the shader animation, until
+			// the window closes, however it is closed.
 			_timer = new System.Timers.Timer(60);
 			_timer.Elapsed += OnTimer;
+			this.Closed += (s, e) => _timer.Stop();
 
 			// Both the tunneling and the bubbling key-up events are hooked.
 			this.PreviewKeyUp += OnWindowKeyUp;

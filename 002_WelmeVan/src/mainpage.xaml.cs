@@ -61,9 +61,9 @@ namespace WelmeVan
 
         private void OnLoadedFail()
         {
-            // Retries run only while the browser is not visible; with it visible, nothing happens
-            // here and the failure status set by Browser_LoadError stays on screen.
-            if (Browers.Visibility != Visibility.Visible)
+            // Retries run only while the browser is visible, as the constructor sets it; otherwise
+            // nothing happens here and the failure status set by Browser_LoadError stays on screen.
+            if (Browers.Visibility == Visibility.Visible)
             {
                 // With two addresses this allows a single fallback, index 0 to 1; after that only
                 // the "please refresh" message is shown. Nothing in this code moves _curIndex
@@ -90,34 +90,34 @@ namespace WelmeVan
 
         private void MainPage_Loaded(object sender, RoutedEventArgs e)
         {
-            Browers.MenuHandler = new CefNullMenuHandler();
-            Browers.LoadingStateChanged += Browser_LoadingStateChanged;
-            Browers.LoadError += Browser_LoadError;
-            Browers.ConsoleMessage += Browser_ConsoleMessage;
-            // Loaded can fire again when the control re-enters the visual tree; the display
-            // handler and its cursor subscription are created only the first time.
+            // Loaded can fire again when the control re-enters the visual tree; the handlers, the
+            // display handler and its cursor subscription are set up only the first time.
             if (_dh == null)
             {
+                Browers.MenuHandler = new CefNullMenuHandler();
+                Browers.LoadingStateChanged += Browser_LoadingStateChanged;
+                Browers.LoadError += Browser_LoadError;
+                Browers.ConsoleMessage += Browser_ConsoleMessage;
                 _dh = new CefDisplayHandler();
                 _dh.CursorChangeEvnet += OnCursorChangeEvnet;
-            }
-            Browers.DisplayHandler = _dh; ;
+                Browers.DisplayHandler = _dh; ;
 
-            // The overlay grid receives all input meant for the page. It has to be focusable for
-            // the Preview key events to reach it, which is why the mouse handlers call Focus on
-            // it.
-            BrowerDropGrid.Focusable = true;
-            BrowerDropGrid.MouseWheel += OnMouseWheel;
-            BrowerDropGrid.PreviewKeyDown += OnKeyDown;
-            BrowerDropGrid.PreviewKeyUp += OnKeyUp;
-            BrowerDropGrid.MouseMove += OnMouseMove;
-            BrowerDropGrid.MouseEnter += OnMouseEnter;
-            BrowerDropGrid.MouseLeave += OnMouseLeave;
-            BrowerDropGrid.MouseLeftButtonUp += OnMouseLButtonUp;
-            BrowerDropGrid.MouseLeftButtonDown += OnMouseLButtonDown;
-            BrowerDropGrid.MouseRightButtonDown += OnMouseRButtonDown;
-            BrowerDropGrid.MouseRightButtonUp += OnMouseRButtonUp;
-            BrowerDropGrid.PreviewTextInput += OnTextInput;
+                // The overlay grid receives all input meant for the page. It has to be focusable for
+                // the Preview key events to reach it, which is why the mouse handlers call Focus on
+                // it.
+                BrowerDropGrid.Focusable = true;
+                BrowerDropGrid.MouseWheel += OnMouseWheel;
+                BrowerDropGrid.PreviewKeyDown += OnKeyDown;
+                BrowerDropGrid.PreviewKeyUp += OnKeyUp;
+                BrowerDropGrid.MouseMove += OnMouseMove;
+                BrowerDropGrid.MouseEnter += OnMouseEnter;
+                BrowerDropGrid.MouseLeave += OnMouseLeave;
+                BrowerDropGrid.MouseLeftButtonUp += OnMouseLButtonUp;
+                BrowerDropGrid.MouseLeftButtonDown += OnMouseLButtonDown;
+                BrowerDropGrid.MouseRightButtonDown += OnMouseRButtonDown;
+                BrowerDropGrid.MouseRightButtonUp += OnMouseRButtonUp;
+                BrowerDropGrid.PreviewTextInput += OnTextInput;
+            }
 
             // The address is set at once, but the load waits until CEF reports it is initialized.
             Browers.Address = _mainPage[_curIndex];
@@ -187,11 +187,12 @@ namespace WelmeVan
                 default:
                     return;
             }
-            // LoadError is also raised off the UI thread; _lasterror is written on the dispatcher
-            // so the failure handling touches the browser and the view model from the UI thread.
+            // LoadError is also raised off the UI thread; _lasterror is written here at once, so the
+            // load end that follows sees it, and the failure handling goes through the dispatcher
+            // so it touches the browser and the view model from the UI thread.
+            _lasterror = (int)e.ErrorCode;
             Application.Current.Dispatcher.InvokeAsync(() =>
             {
-                _lasterror = (int)e.ErrorCode;
                 MainVM.Instance.bShowMainPageState = true;
                 MainVM.Instance.MainPageState = "连接失败";
                 OnLoadedFail();
@@ -234,6 +235,7 @@ namespace WelmeVan
 
         private void refresh_Click(object sender, RoutedEventArgs e)
         {
+            _lasterror = 0;
             Browers.Reload();
         }
         #endregion
@@ -266,14 +268,16 @@ namespace WelmeVan
         }
 
         /// <summary>
-        /// A null or empty argument loads the current address, primary or fallback. The loading
-        /// status is set only after Load returns; if Load throws, the status is left as it was and
-        /// the exception is logged.
+        /// A null or empty argument loads the current address, primary or fallback. The last error
+        /// is cleared first, so the end of this load hides the status again. The loading status is
+        /// set only after Load returns; if Load throws, the status is left as it was and the
+        /// exception is logged.
         /// </summary>
         public void Navigate(string urls = "")
         {
             try
             {
+                _lasterror = 0;
                 if (string.IsNullOrEmpty(urls))
                 {
                     Browers.Load(_mainPage[_curIndex]);
@@ -435,8 +439,11 @@ namespace WelmeVan
                 {
 
                     case 0x0200: //WM_MOUSEMOVE
+                        // The left-button flag only while MK_LBUTTON is in flag, so a plain move is
+                        // not a drag.
                         CefSharp.MouseEvent mouse = new CefSharp.MouseEvent(x, y,
-                            (CefSharp.CefEventFlags)(_modifiterKey | (uint)CefSharp.CefEventFlags.LeftMouseButton));
+                            (CefSharp.CefEventFlags)(_modifiterKey |
+                                ((flag & 0x0001) != 0 ? (uint)CefSharp.CefEventFlags.LeftMouseButton : 0)));
                         Browers.GetBrowser().GetHost().SendMouseMoveEvent(mouse, false);
                         break;
                     case 0x0201: //WM_LBUTTONDOWN

@@ -86,12 +86,13 @@ namespace WelmeVan
 			else
 			{
 				this.Show();
+				UpdateWindowPostion();
 			}
 		}
 
 		private void _syncWindow_StateChanged(object sender, EventArgs e)
 		{
-			if( this.WindowState == WindowState.Minimized)
+			if( _syncWindow.WindowState == WindowState.Minimized)
 			{
 				this.Hide();
 			}
@@ -143,15 +144,15 @@ namespace WelmeVan
 					this.Owner = _syncWindow;
 				}
 
-				// If the tool window is already hidden, execution falls through and it is still
-				// repositioned.
+				// While the control or its window is hidden, the tool window stays hidden and is not
+				// repositioned; it is placed again when the control shows.
 				if( !_syncCtrl.IsVisible || !_syncWindow.IsVisible)
 				{
 					if( this.IsVisible )
 					{
 						this.Hide();
-						return;
 					}
+					return;
 				}
 
 				//窗体位置和缩放大小
