@@ -200,10 +200,10 @@ namespace DefaultPluginModule
                     // Saves to the default location first, then also to the given path when one is
                     // present.
                     case "saveconfig":
+                        //保存多套配置使用的
+                        EffectConfigTool.SaveMultiConfig(_effectConfig, "", false);
                         if (cfg.ContainsKey("path"))
                         {
-                            //保存多套配置使用的
-                            EffectConfigTool.SaveMultiConfig(_effectConfig, "", false);
                             string path = cfg["path"].ToString();
                             if (!string.IsNullOrEmpty(path))
                             {

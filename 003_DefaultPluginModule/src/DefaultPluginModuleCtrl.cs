@@ -79,8 +79,8 @@ namespace DefaultPluginModule
                     if (_rotateAnimation.IsPowerOn())
                     {
                         _rotateAnimation.NextTick();
-                        // Negated here because the Angle case stores the negated base value.
-                        _rotateTime.Angle = Math.Round(-(_rotateAnimation.GetCurValue()), 1);
+                        // Not negated again: the Angle case already stores the negated base value.
+                        _rotateTime.Angle = Math.Round(_rotateAnimation.GetCurValue(), 1);
                     }
 
                     if (_pivotAnimation.IsPowerOn())
