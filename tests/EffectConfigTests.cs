@@ -151,6 +151,23 @@ namespace Tests
         }
 
         [Fact]
+        public void LoadingSetsWhileAnotherSetIsActiveKeepsTheFilesValues()
+        {
+            var info = ParseMulti();
+            info.AddMultiList("cfg1");
+            info.SetMultiValue("cfg1", "sl", "8");
+            var file = Path.Combine(_tmp, "sets.cfg");
+            EffectConfigTool.SaveMultiConfig(info, file);
+            Item(info, "sl").SetValue("2");                          // an edit of cfg1 made after the save
+            info.SetMultiValue("cfg1", "sl", "2");
+
+            info.LoadConfigPath(file);
+            Assert.Equal("default", info.curConfigKey);
+            Assert.Equal("5", Item(info, "sl").GetValue());
+            Assert.Equal("8", info.GetMultiValue("cfg1", "sl"));
+        }
+
+        [Fact]
         public void MalformedSavedMultiConfigStartsFromTheDefaults()
         {
             WriteSaved("{ not json");

@@ -1307,12 +1307,14 @@ namespace CydeRel
                     }
                     actAllChange?.Invoke(null!);
                     // Reloading always lands on the "default" set. If another set was active,
-                    // switching stores the current item values into that old key first, but only
-                    // if the key still exists in the freshly built dictionary. If "default" was
-                    // already active, SwicthMultiByKey would return early because the key is
-                    // unchanged, so the values are pushed into the items directly here instead.
-                    if(curConfigKey!="default")
+                    // the key is cleared first: the item values on screen belong to the sets
+                    // just replaced, so the switch must not store them into the loaded ones. If
+                    // "default" was already active, SwicthMultiByKey would return early because
+                    // the key is unchanged, so the values are pushed into the items directly
+                    // here instead; so too when the file has no "default" set, as a parse gives.
+                    if(curConfigKey!="default" && _multiConfigs.ContainsKey("default"))
                     {
+                        curConfigKey = "";
                         SwicthMultiByKey("default");
                     }
                     else
@@ -1320,10 +1322,8 @@ namespace CydeRel
                         curConfigKey = "default";
                         foreach (var item in items)
                         { 
-                            // This indexer throws if the loaded file has no "default" set. The
-                            // outer catch swallows that, and the items keep whatever values they
-                            // had before.
-                            if (_multiConfigs[curConfigKey].ContainsKey(item.key))
+                            // A file with no "default" set gives every item its defaultValue.
+                            if (_multiConfigs.ContainsKey(curConfigKey) && _multiConfigs[curConfigKey].ContainsKey(item.key))
                             {
                                 item.SetValue(_multiConfigs[curConfigKey][item.key]);
                             }

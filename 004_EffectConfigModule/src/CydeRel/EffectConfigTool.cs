@@ -314,12 +314,12 @@ namespace CydeRel
                         effectDesign.sName = designName;
                         effectDesign.sDesc = designDesc;
 
+                        effectDesign.sEffectName = effectConfig.effectName;
                         //若设计的MPV但是保存设计的时候当作VideoEffectModule_v1.0设计
                         if (string.Compare(effectConfig.effectName, "MpvEffectModule_v1.0", true) == 0)
                         {
-                            effectConfig.effectName = "VideoEffectModule_v1.0";
+                            effectDesign.sEffectName = "VideoEffectModule_v1.0";
                         }
-                        effectDesign.sEffectName = effectConfig.effectName;
 
                         effectDesign.sConfigFile = "config.cfg";
                         // Only the name is recorded. The image itself is produced separately, for
