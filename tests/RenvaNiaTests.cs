@@ -64,6 +64,15 @@ namespace Tests
         }
 
         [Fact]
+        public void Md5OfAFileThatCannotBeOpenedForWriting()
+        {
+            // The running program's own executable can be read but not opened for writing.
+            string exe = Environment.ProcessPath;
+            string expected = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(exe)));
+            Assert.Equal(expected, new AssistTools().GetFileMd5(exe));
+        }
+
+        [Fact]
         public void TimeConvertsBothWays()
         {
             var tools = new AssistTools();

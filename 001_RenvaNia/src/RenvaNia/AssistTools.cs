@@ -74,7 +74,7 @@ namespace RenvaNia
             {
                 // FileMode.Open with default sharing can fail on a file another process holds
                 // open; any failure returns "".
-                using (FileStream fileStream = new FileStream(filePath, FileMode.Open))
+                using (FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
                     MD5CryptoServiceProvider provider = new MD5CryptoServiceProvider();
                     byte[] bytes = provider.ComputeHash(fileStream);

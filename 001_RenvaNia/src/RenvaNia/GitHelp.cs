@@ -138,9 +138,9 @@ namespace RenvaNia
 
                         pc.Start();
                        
-                        // Output is drained before WaitForExit so a full stdout pipe cannot leave
-                        // both processes waiting on each other.
-                        pc.StandardOutput.ReadToEnd();
+                        // Error is read in the background and output drained before WaitForExit,
+                        // so neither full pipe can leave both processes waiting on each other.
+                        pc.BeginErrorReadLine();
                         pc.StandardOutput.ReadToEnd();
                         pc.WaitForExit();
                         pc.Close();
@@ -188,8 +188,10 @@ namespace RenvaNia
                         pc.StartInfo.RedirectStandardInput = true;
                         pc.StartInfo.RedirectStandardOutput = true;
                         pc.Start();
-                        // Output and error are redirected but never read, so a very large output
-                        // could fill the pipe before git exits.
+                        // Output and error are read in the background, so neither pipe can fill
+                        // up before git exits.
+                        pc.BeginErrorReadLine();
+                        pc.BeginOutputReadLine();
                         pc.WaitForExit();
                         pc.Close();
                         return true;

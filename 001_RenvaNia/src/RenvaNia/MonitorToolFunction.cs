@@ -223,6 +223,15 @@ namespace RenvaNia
                         return false;
                     }
 
+                    while (true)
+                    {
+                        var topWin = new IntPtr(ColkFx.Win32Desktop.Win32.GetParent(hwnd));
+                        if (topWin == IntPtr.Zero)
+                        {
+                            break;
+                        }
+                        hwnd = topWin;
+                    }
                     System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(256);
                     ColkFx.Win32Desktop.Win32.GetClassName(hwnd, stringBuilder, 256);
                     if (stringBuilder.ToString() == "SysListView32")
@@ -403,10 +412,10 @@ namespace RenvaNia
                 int height = (int)(thisScreenRect.Height / dpi);
                 if (thisScreenRect.Left > 0)
                 {
-                    // Offsets by one pixel to close a seam; the Y test checks Height, not Top.
+                    // Offsets by one pixel to close a seam.
                     newPoint.X = newPoint.X - 1;
                 }
-                if (thisScreenRect.Height > 0)
+                if (thisScreenRect.Top > 0)
                 {
                     newPoint.Y = newPoint.Y - 1;
                 }
@@ -414,7 +423,7 @@ namespace RenvaNia
                 {
                     width = width + 1;
                 }
-                if (thisScreenRect.Height < 0)
+                if (thisScreenRect.Top < 0)
                 {
                     height = height + 1;
                 }
