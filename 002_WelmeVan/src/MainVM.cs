@@ -504,6 +504,21 @@ namespace WelmeVan
             return tmpLocalPackageList;
 
         }
+        /// <summary>
+        /// A malformed config is logged and, like an empty one, gives null.
+        /// </summary>
+        static T DeserializeOrNull<T>(string sJsonString) where T : class
+        {
+            try
+            {
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(sJsonString);
+            }
+            catch (Exception ex)
+            {
+                RenvaNia.LogHelper.LogError(ex.Message.ToString());
+                return null;
+            }
+        }
         LocalDesignItem LoadDesignByPath(string path)
         {
             var sDesignConfigPath = path + "\\design.cfg";
@@ -519,15 +534,7 @@ namespace WelmeVan
                 }
 
                 var json = new EffectDesignJson();
-                try
-                {
-                    json = Newtonsoft.Json.JsonConvert.DeserializeObject<EffectDesignJson>(sJsonString);
-                }
-                catch (Exception ex)
-                {
-                    RenvaNia.LogHelper.LogError(ex.Message.ToString());
-                    json = null;
-                }
+                json = DeserializeOrNull<EffectDesignJson>(sJsonString);
                 if (json == null)
                 {
                     return null;
@@ -694,15 +701,7 @@ namespace WelmeVan
 
                         var json = new LocalPluginJson();
 
-                        try
-                        {
-                            json = Newtonsoft.Json.JsonConvert.DeserializeObject<LocalPluginJson>(sJsonString);
-                        }
-                        catch (Exception ex)
-                        {
-                            RenvaNia.LogHelper.LogError(ex.Message.ToString());
-                            json = null;
-                        }
+                        json = DeserializeOrNull<LocalPluginJson>(sJsonString);
                         if (json == null)
                         {
                             continue;
@@ -1371,6 +1370,16 @@ namespace WelmeVan
         }
         void StartDownloaUpdata()
         {
+            // Any failure, in this method or in its download threads, clears the flags and says so.
+            void OnDownloadFailed()
+            {
+                bUpdataing = false;
+                bUpdataingDownFinish = false;
+                _ = Application.Current.Dispatcher.InvokeAsync(() =>
+                {
+                    MessageBox.Show("下载更新失败.");
+                });
+            }
             try
             {
                 if (bUpdataing)
@@ -1459,34 +1468,18 @@ namespace WelmeVan
                                     }
                                     else
                                     {
-                                        bUpdataing = false;
-                                        bUpdataingDownFinish = false;
-                                        _ = Application.Current.Dispatcher.InvokeAsync(() =>
-                                        {
-                                            MessageBox.Show("下载更新失败.");
-                                        });
-
+                                        OnDownloadFailed();
                                     }
                                 }
                                 catch (Exception)
                                 {
-                                    bUpdataing = false;
-                                    bUpdataingDownFinish = false;
-                                    _ = Application.Current.Dispatcher.InvokeAsync(() =>
-                                    {
-                                        MessageBox.Show("下载更新失败.");
-                                    });
+                                    OnDownloadFailed();
                                 }
                             }), (object)null);
                     }
                     catch (Exception)
                     {
-                        bUpdataing = false;
-                        bUpdataingDownFinish = false;
-                        _ = Application.Current.Dispatcher.InvokeAsync(() =>
-                        {
-                            MessageBox.Show("下载更新失败.");
-                        });
+                        OnDownloadFailed();
                     }
                 }))
                 {
@@ -1496,13 +1489,7 @@ namespace WelmeVan
             }
             catch (Exception)
             {
-                bUpdataing = false;
-                bUpdataingDownFinish = false;
-                _ = Application.Current.Dispatcher.InvokeAsync(() =>
-                {
-                    MessageBox.Show("下载更新失败.");
-                });
-
+                OnDownloadFailed();
             }
 
         }
