@@ -35,7 +35,7 @@ namespace GalnoRel
             sSecPck = _is.Read(sSecPck, 1, false);
             // A missing vData tag leaves the property null rather than an empty list, so callers
             // must handle null before touching the payload bytes.
-            vData = (System.Collections.Generic.List<byte>?)_is.Read<System.Collections.Generic.List<byte>?>(vData, 2, false);
+            vData = _is.Read<System.Collections.Generic.List<byte>?>(vData, 2, false);
         }
         //</read>
     }

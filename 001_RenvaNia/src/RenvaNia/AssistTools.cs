@@ -125,8 +125,7 @@ namespace RenvaNia
         /// </summary>
         public int Rand(int n=9999999)
         {
-            int r = _rnd.Next(0, Int32.MaxValue) % n;
-            return r;
+            return _rnd.Next(0, Int32.MaxValue) % n;
         }
 
         /// <summary>
@@ -198,10 +197,10 @@ namespace RenvaNia
                 return true;
             }
             var lastTick = _checkTickDict[operateName];
-           var bRet= CheckInterval(lastTick, interval);
-            if (bRet != 0)
+           var curTick= CheckInterval(lastTick, interval);
+            if (curTick != 0)
             {
-                _checkTickDict[operateName] = bRet;
+                _checkTickDict[operateName] = curTick;
                 return true;
             }
             return false;

@@ -21,7 +21,7 @@ namespace RenvaNia
         }
 
         /// <summary>
-        /// Asks Progman (message 0x052C) to spawn the WorkerW that lies behind the desktop icons, then keeps
+        /// Asks Progman (WM.SPAWN_WORKER) to spawn the WorkerW that lies behind the desktop icons, then keeps
         /// Progman and that WorkerW: the one following the top-level window that holds SHELLDLL_DefView.
         /// Without force, handles already found are kept.
         /// </summary>
@@ -33,7 +33,7 @@ namespace RenvaNia
             }
             _progmanHandle = Win32.FindWindow("Progman", null);
             int result = 0;
-            Win32.SendMessageTimeout(_progmanHandle, 0x052C, 0, 0, 0, 1000, ref result);
+            Win32.SendMessageTimeout(_progmanHandle, (int)Win32.WM.SPAWN_WORKER, 0, 0, 0, 1000, ref result);
             IntPtr workerw = IntPtr.Zero;
             Win32.EnumWindows((topHandle, lParam) =>
             {

@@ -20,7 +20,7 @@ namespace RenvaNia
         {
             try
             {
-                var bRet = await Task<bool>.Factory.StartNew(() =>
+                return await Task<bool>.Factory.StartNew(() =>
                 {
                     try
                     {
@@ -55,7 +55,6 @@ namespace RenvaNia
                     // Any failure to start, such as git not being on PATH, lands here as false.
                     return false;
                 });
-                return bRet;
             }
             catch
             {
@@ -112,7 +111,7 @@ namespace RenvaNia
         {
             try
             {
-                var bRet = await Task<bool>.Factory.StartNew(() =>
+                return await Task<bool>.Factory.StartNew(() =>
                 {
                     try
                     {
@@ -156,7 +155,6 @@ namespace RenvaNia
                     }
                     return false;
                 });
-                return bRet;
             }
             catch
             {
@@ -171,7 +169,7 @@ namespace RenvaNia
         {
             try
             {
-                var bRet = await Task<bool>.Factory.StartNew(() =>
+                return await Task<bool>.Factory.StartNew(() =>
                 {
                     try
                     {
@@ -201,7 +199,6 @@ namespace RenvaNia
                     }
                     return false;
                 });
-                return bRet;
             }
             catch
             {

@@ -144,13 +144,13 @@ namespace RenvaNia
         /// 获取显示器的坐标
         /// </summary>
         /// <param name="index"></param>
-        /// <param name="moitorReft"></param>
+        /// <param name="monitorRect"></param>
         /// <returns></returns>
-        public bool GetMonitorInfo(int index, ref Rect moitorReft)
+        public bool GetMonitorInfo(int index, ref Rect monitorRect)
         {
             if (index>=0&&index<_monitorInfos.Count)
             {
-                moitorReft = _monitorInfos.ElementAt(index).MonitorRect;
+                monitorRect = _monitorInfos.ElementAt(index).MonitorRect;
                 return true;
             }
             return false;
@@ -160,15 +160,15 @@ namespace RenvaNia
         /// 根据IntPtr获取坐标
         /// </summary>
         /// <param name="monitorHwnd"></param>
-        /// <param name="moitorReft"></param>
+        /// <param name="monitorRect"></param>
         /// <returns></returns>
-        public bool GetMonitorInfo(IntPtr monitorHwnd, ref Rect moitorReft)
+        public bool GetMonitorInfo(IntPtr monitorHwnd, ref Rect monitorRect)
         {
             foreach (var item in _monitorInfos)
             {
                 if (item.hMonitor == monitorHwnd)
                 {
-                    moitorReft = item.MonitorRect;
+                    monitorRect = item.MonitorRect;
                     return true;
                 }
             }
@@ -465,11 +465,11 @@ namespace RenvaNia
         /// The parameter is a monitor index; the desktop is redrawn only when a visible window was
         /// actually hidden.
         /// </summary>
-        public void HideDesktop(int screenTop)
+        public void HideDesktop(int screenIndex)
         {
-            if (_monitorDesktopMgr.ContainsKey(screenTop))
+            if (_monitorDesktopMgr.ContainsKey(screenIndex))
             {
-                var thisReceWin = _monitorDesktopMgr[screenTop];
+                var thisReceWin = _monitorDesktopMgr[screenIndex];
                 if (thisReceWin != null && thisReceWin.IsVisible)
                 {
                     thisReceWin?.Hide();
@@ -477,11 +477,11 @@ namespace RenvaNia
                 }
             }
         }
-        public void ShowDesktop(int screenTop)
+        public void ShowDesktop(int screenIndex)
         {
-            if (_monitorDesktopMgr.ContainsKey(screenTop))
+            if (_monitorDesktopMgr.ContainsKey(screenIndex))
             {
-                var thisReceWin = _monitorDesktopMgr[screenTop];
+                var thisReceWin = _monitorDesktopMgr[screenIndex];
                 if (thisReceWin != null && !thisReceWin.IsVisible)
                 {
                     thisReceWin?.Show();
@@ -492,7 +492,7 @@ namespace RenvaNia
         /// <summary>
         /// The argument is not used; every window is closed and the map is emptied.
         /// </summary>
-        public void CleanAll(int screenTop)
+        public void CleanAll(int screenIndex)
         {
             int result = 0;
             if (_monitorDesktopMgr.Count > 0)
@@ -502,9 +502,9 @@ namespace RenvaNia
                     item.Value?.Close();
                 }
                 _monitorDesktopMgr.Clear();
-                // Message 0x052C is sent to Progman with a 1000 ms timeout so a hung shell cannot
+                // The spawn message is sent to Progman with a 1000 ms timeout so a hung shell cannot
                 // block this call.
-                ColkFx.Win32Desktop.Win32.SendMessageTimeout(DesktopWindowManger.Instance.ProgmanHandle, 0x052C, 0x0001, 0, 0, 1000, ref result);
+                ColkFx.Win32Desktop.Win32.SendMessageTimeout(DesktopWindowManger.Instance.ProgmanHandle, (int)Win32.WM.SPAWN_WORKER, 0x0001, 0, 0, 1000, ref result);
                 GC.Collect();
             }
             if (AssistTools.Instance.IsWin7())
