@@ -1,7 +1,7 @@
 namespace DefaultPluginModule
 {
     /// <summary>
-    /// Empty holder type; nothing in the shown code constructs or reads it.
+    /// Empty holder type; nothing constructs or reads it.
     /// </summary>
     public class EffectConfigValue
     {
