@@ -37,7 +37,7 @@ namespace Tests
                 ["PivotAnimation"] = EffectConfigItem.ANIMATION_INDEX,
             };
             // The keys OnValueChange handles, as its source spells them.
-            var code = File.ReadAllText(Path.Combine(Src(), "DefaultPluginModuleCtrl.cs"));
+            var code = File.ReadAllText(Path.Combine(Src(), "DefaultPluginModuleCtrl.xaml.cs"));
             code = code.Substring(code.IndexOf("public void OnValueChange"), code.IndexOf("public void SetPivot") - code.IndexOf("public void OnValueChange"));
             Assert.Equal(kinds.Keys.OrderBy(k => k), Regex.Matches(code, "case \"(\\w+)\"").Select(m => m.Groups[1].Value).OrderBy(k => k));
 
