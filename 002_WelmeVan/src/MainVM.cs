@@ -297,10 +297,9 @@ namespace WelmeVan
                           }
                       }
 
-                      int iLeftCalc = leftCount;
-                      if (iLeftCalc > 0)
+                      if (leftCount > 0)
                       {
-                          sAddVideoStateInfo = string.Format("添加中, 还剩{0}个视频", iLeftCalc);
+                          sAddVideoStateInfo = string.Format("添加中, 还剩{0}个视频", leftCount);
                           bVideoScan = true;
                       }
                       else
@@ -384,8 +383,7 @@ namespace WelmeVan
         {
             if (vRefreshVideoList.ContainsKey(index))
             {
-                var path = WelmeVan.Helper.ConverVideoTool.GetThumbnailMd5Path(vRefreshVideoList[index].sPath);
-                vRefreshVideoList[index].sThumbPicPath = path;
+                vRefreshVideoList[index].sThumbPicPath = WelmeVan.Helper.ConverVideoTool.GetThumbnailMd5Path(vRefreshVideoList[index].sPath);
             }
         }
         void LoadLocalEffect()
@@ -399,8 +397,7 @@ namespace WelmeVan
                     {
                         if (File.Exists(lc.GetPackageDllPath().ToLower()))
                         {
-                            var p = new LocalPackageItem();
-                            p = lc;
+                            var p = lc;
                             //路径统一小写
                             p.sPackagePath = p.sPackagePath.ToLower();
                             p.iId = iEffectId++;
@@ -453,7 +450,7 @@ namespace WelmeVan
                             sJsonString = Encoding.Default.GetString(bts);
                         }
 
-                        var json = new LocalPackageJson();
+                        LocalPackageJson json;
                         try
                         {
                             json = Newtonsoft.Json.JsonConvert.DeserializeObject<LocalPackageJson>(sJsonString);
@@ -533,8 +530,7 @@ namespace WelmeVan
                     sJsonString = Encoding.Default.GetString(bts);
                 }
 
-                var json = new EffectDesignJson();
-                json = DeserializeOrNull<EffectDesignJson>(sJsonString);
+                var json = DeserializeOrNull<EffectDesignJson>(sJsonString);
                 if (json == null)
                 {
                     return null;
@@ -590,8 +586,7 @@ namespace WelmeVan
                 {
                     foreach (var d in designs)
                     {
-                        var design = d;
-                        design.iId = iDesignId++;
+                        d.iId = iDesignId++;
                         d.designPath = d.designPath.ToLower();
                         d.sConfigPath = d.sConfigPath.ToLower();
                         if (File.Exists(d.designPath) && !vExitsDesignPath.ContainsKey(d.designPath))
@@ -665,8 +660,7 @@ namespace WelmeVan
                     {
                         if (File.Exists(f.GetPackageDllPath().ToLower()))
                         {
-                            var p = new LocalPluginItem();
-                            p = f;
+                            var p = f;
                             //路径统一小写
                             p.sPackagePath = p.sPackagePath.ToLower();
                             p.iId = iPluginId++;
@@ -699,9 +693,7 @@ namespace WelmeVan
                             sJsonString = Encoding.Default.GetString(bts);
                         }
 
-                        var json = new LocalPluginJson();
-
-                        json = DeserializeOrNull<LocalPluginJson>(sJsonString);
+                        var json = DeserializeOrNull<LocalPluginJson>(sJsonString);
                         if (json == null)
                         {
                             continue;
@@ -764,8 +756,7 @@ namespace WelmeVan
                     {
                         if (File.Exists(f.sPluginPath.ToLower()))
                         {
-                            var p = new LocalPluginGroupItem();
-                            p = f;
+                            var p = f;
                             p.iId = iPluginGroupId++;
                             //路径统一小写
                             p.sFullPath = p.sFullPath.ToLower();
@@ -1325,8 +1316,7 @@ namespace WelmeVan
                           RenvaNia.LogHelper.LogError("获取更新信息失败");
                           return;
                       }
-                      var up = new UpdataInfo();
-                      up = System.Text.Json.JsonSerializer.Deserialize<UpdataInfo>(resultStr);
+                      var up = System.Text.Json.JsonSerializer.Deserialize<UpdataInfo>(resultStr);
                       fNewVersion = GetVersion(up.version);
                       bHaveUpdata = fNewVersion > fVersion;
                       if (!bHaveUpdata)
@@ -2236,8 +2226,7 @@ namespace WelmeVan
                         }
                         else if (str == "System.Windows.Controls.Grid")
                         {
-                            var o = ((Grid)obj).Tag;
-                            LocalPluginGroupItem vitem = (LocalPluginGroupItem)o;
+                            var vitem = (LocalPluginGroupItem)((Grid)obj).Tag;
                             curMonitorEffectSetting.SwitchPluginGroup(vitem);
                         }
 
@@ -2668,8 +2657,7 @@ namespace WelmeVan
                             }
                             else
                             {
-                                var sPath = item.sPath;
-                                Instance.curMonitorEffectSetting.SwitchEffect(sPath, 1);
+                                Instance.curMonitorEffectSetting.SwitchEffect(item.sPath, 1);
                             }
 
                         }
@@ -4285,8 +4273,7 @@ namespace WelmeVan
                     {
                         if (obj != null)
                         {
-                            int type = int.Parse(obj.ToString());
-                            iExitStyle = type;
+                            iExitStyle = int.Parse(obj.ToString());
                         }
                     }
                     catch (Exception ex)
@@ -4307,8 +4294,7 @@ namespace WelmeVan
                     {
                         if (obj != null)
                         {
-                            int type = int.Parse(obj.ToString());
-                            iPlayVideoType = type;
+                            iPlayVideoType = int.Parse(obj.ToString());
                         }
                     }
                     catch (Exception ex)
@@ -4329,8 +4315,7 @@ namespace WelmeVan
                     {
                         if (obj != null)
                         {
-                            int type = int.Parse(obj.ToString());
-                            iPluginIndepType = type;
+                            iPluginIndepType = int.Parse(obj.ToString());
                         }
                     }
                     catch (Exception ex)
@@ -5230,8 +5215,7 @@ namespace WelmeVan
                           }
                           else if (str == "System.Windows.Controls.Grid")
                           {
-                              var o1 = ((System.Windows.Controls.Grid)o).Tag;
-                              LocalPlayListItem vitem = (LocalPlayListItem)o1;
+                              var vitem = (LocalPlayListItem)((System.Windows.Controls.Grid)o).Tag;
                               SwitchPlayListEffect(vitem);
                           }
                       }
