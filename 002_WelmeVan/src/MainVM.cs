@@ -366,9 +366,9 @@ namespace WelmeVan
         {
             if (vRefreshVideoList.ContainsKey(index))
             {
-                TimeSpan ts1 = TimeSpan.FromSeconds(lDuration);
+                TimeSpan ts = TimeSpan.FromSeconds(lDuration);
                 vRefreshVideoList[index].lDuration = lDuration;
-                vRefreshVideoList[index].sDuration = ts1.ToString("hh\\:mm\\:ss");
+                vRefreshVideoList[index].sDuration = ts.ToString("hh\\:mm\\:ss");
             }
         }
         public void RefreshVideoSize(uint index, int width, int height)
@@ -1175,8 +1175,8 @@ namespace WelmeVan
 
                     List<LocalPluginGroupItem> tmpPluginGroupList = LoadPluginGroup();
 
-                    object obj = Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Explorer\Advanced", "IconsOnly", 1);
-                    bExplorerOnlyShowIcon = (int)obj == 1;
+                    object iconsOnly = Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Explorer\Advanced", "IconsOnly", 1);
+                    bExplorerOnlyShowIcon = (int)iconsOnly == 1;
 
                     _ = Application.Current.Dispatcher.InvokeAsync(() =>
                     {
@@ -3970,12 +3970,12 @@ namespace WelmeVan
                     return null;
                 }
                 FileName = FileName.ToLower();
-                string filePath = "";
+                string sJsonString = "";
                 using (var f = new System.IO.StreamReader(FileName))
                 {
-                    filePath = f.ReadToEnd();
+                    sJsonString = f.ReadToEnd();
                 }
-                item = System.Text.Json.JsonSerializer.Deserialize<LocalWebItem>(filePath);
+                item = System.Text.Json.JsonSerializer.Deserialize<LocalWebItem>(sJsonString);
 
                 if (item == null || string.IsNullOrEmpty(item.FileName))
                 {
