@@ -1465,7 +1465,7 @@ namespace WelmeVan
                                 {
                                     OnDownloadFailed();
                                 }
-                            }), (object)null);
+                            }), null);
                     }
                     catch (Exception)
                     {
