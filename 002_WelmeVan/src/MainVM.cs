@@ -471,7 +471,7 @@ namespace WelmeVan
                                     var p = new LocalPackageItem();
                                     p.iId = iEffectId++;
                                     p.iMenuType = 1;
-                                    p.iResourceType = 1;
+                                    p.iResourceType = (int)Models.Constants.PluginSourceEnum.EffectWallpaper;
                                     p.sIdentifyKey = tmpIdentifyKey;
                                     p.sName = json.sName;
                                     p.sDesc = json.sDesc;
@@ -710,7 +710,7 @@ namespace WelmeVan
 
                                     var p = new LocalPluginItem();
                                     p.iId = iPluginId++;
-                                    p.iResourceType = 1;
+                                    p.iResourceType = (int)Models.Constants.PluginSourceEnum.EffectWallpaper;
                                     p.sIdentifyKey = tmpIdentifyKey;
                                     p.sName = json.sName;
                                     p.sDesc = json.sDesc;
@@ -1711,7 +1711,7 @@ namespace WelmeVan
                     var p = new LocalPackageItem();
                     p.iId = iEffectId++;
                     p.iMenuType = 1;
-                    p.iResourceType = 0;
+                    p.iResourceType = (int)Models.Constants.PluginSourceEnum.Default;
                     p.sIdentifyKey = "DefaultEffectModule_v1.0";
                     p.sName = "Default Effect";
                     p.sDesc = "提供静态图片翻转&颜色变化";
@@ -1728,7 +1728,7 @@ namespace WelmeVan
                     var p = new LocalPackageItem();
                     p.iId = iEffectId++;
                     p.iMenuType = 0;
-                    p.iResourceType = 0;
+                    p.iResourceType = (int)Models.Constants.PluginSourceEnum.Default;
                     p.sIdentifyKey = "VideoEffectModule_v1.0";
                     p.sName = "Video Effect";
                     p.sDesc = "视频桌面";
@@ -1753,7 +1753,7 @@ namespace WelmeVan
                     var p = new LocalPackageItem();
                     p.iId = iEffectId++;
                     p.iMenuType = 0;
-                    p.iResourceType = 0;
+                    p.iResourceType = (int)Models.Constants.PluginSourceEnum.Default;
                     p.sIdentifyKey = "WebEffectModule_v1.0";
                     p.sName = "Web Effect";
                     p.sDesc = "网页桌面";
@@ -1777,7 +1777,7 @@ namespace WelmeVan
                 {
                     var p = new LocalPluginItem();
                     p.iId = iPluginId++;
-                    p.iResourceType = 0;
+                    p.iResourceType = (int)Models.Constants.PluginSourceEnum.Default;
                     p.sIdentifyKey = "DefaultPluginModule_v1.0";
                     p.sName = "时间插件";
                     p.sDesc = "显示当前日期时间";
