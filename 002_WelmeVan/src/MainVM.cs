@@ -3549,7 +3549,7 @@ namespace WelmeVan
         int _iCurDownloadCount;
         //壁纸库
         public ulong CloseDonwloadPageTick;
-        public ulong RefreshMainPage;
+        public ulong RefreshMainPageTick;
         public ulong CloseDonwloadPageMaxTick = 60 * 3 * 1000;
         public ulong RefreshMainPageSpan = 60 * 60 * 1000;
         public string sImgLabKey

@@ -65,9 +65,9 @@ namespace WelmeVan
                     _vm.SaveLastConfig();
                 }
                 ulong now = TimeHelp.GetTickCount64();
-                if (_vm.RefreshMainPage != 0 && now - _vm.RefreshMainPage > _vm.RefreshMainPageSpan)
+                if (_vm.RefreshMainPageTick != 0 && now - _vm.RefreshMainPageTick > _vm.RefreshMainPageSpan)
                 {
-                    _vm.RefreshMainPage = now;
+                    _vm.RefreshMainPageTick = now;
                     _vm.MainPage?.RefreshMainPage();
                 }
                 if (_vm.CloseDonwloadPageTick != 0 && now - _vm.CloseDonwloadPageTick > _vm.CloseDonwloadPageMaxTick)

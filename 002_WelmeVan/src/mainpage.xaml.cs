@@ -135,7 +135,7 @@ namespace WelmeVan
                     Application.Current.Dispatcher.InvokeAsync(() =>
                     {
                         Navigate();
-                        MainVM.Instance.RefreshMainPage = TimeHelp.GetTickCount64();
+                        MainVM.Instance.RefreshMainPageTick = TimeHelp.GetTickCount64();
                     });
                 }
                 catch { }
