@@ -2817,8 +2817,7 @@ namespace WelmeVan
                             }
                         }
 
-                        var vPlayList = ViewModel.MainSettingMgr.Instance.LoadPlayList(item.FilePath);
-                        _curMonitorEffectSetting.vPlayList = vPlayList;
+                        _curMonitorEffectSetting.vPlayList = ViewModel.MainSettingMgr.Instance.LoadPlayList(item.FilePath);
                     }
                     catch (Exception ex)
                     {
