@@ -297,10 +297,9 @@ namespace WelmeVan
                           }
                       }
 
-                      int iLeftCalc = leftCount;
-                      if (iLeftCalc > 0)
+                      if (leftCount > 0)
                       {
-                          sAddVideoStateInfo = string.Format("添加中, 还剩{0}个视频", iLeftCalc);
+                          sAddVideoStateInfo = string.Format("添加中, 还剩{0}个视频", leftCount);
                           bVideoScan = true;
                       }
                       else
@@ -367,9 +366,9 @@ namespace WelmeVan
         {
             if (vRefreshVideoList.ContainsKey(index))
             {
-                TimeSpan ts1 = TimeSpan.FromSeconds(lDuration);
+                TimeSpan ts = TimeSpan.FromSeconds(lDuration);
                 vRefreshVideoList[index].lDuration = lDuration;
-                vRefreshVideoList[index].sDuration = ts1.ToString("hh\\:mm\\:ss");
+                vRefreshVideoList[index].sDuration = ts.ToString("hh\\:mm\\:ss");
             }
         }
         public void RefreshVideoSize(uint index, int width, int height)
@@ -384,8 +383,7 @@ namespace WelmeVan
         {
             if (vRefreshVideoList.ContainsKey(index))
             {
-                var path = WelmeVan.Helper.ConverVideoTool.GetThumbnailMd5Path(vRefreshVideoList[index].sPath);
-                vRefreshVideoList[index].sThumbPicPath = path;
+                vRefreshVideoList[index].sThumbPicPath = WelmeVan.Helper.ConverVideoTool.GetThumbnailMd5Path(vRefreshVideoList[index].sPath);
             }
         }
         void LoadLocalEffect()
@@ -399,8 +397,7 @@ namespace WelmeVan
                     {
                         if (File.Exists(lc.GetPackageDllPath().ToLower()))
                         {
-                            var p = new LocalPackageItem();
-                            p = lc;
+                            var p = lc;
                             //路径统一小写
                             p.sPackagePath = p.sPackagePath.ToLower();
                             p.iId = iEffectId++;
@@ -453,7 +450,7 @@ namespace WelmeVan
                             sJsonString = Encoding.Default.GetString(bts);
                         }
 
-                        var json = new LocalPackageJson();
+                        LocalPackageJson json;
                         try
                         {
                             json = Newtonsoft.Json.JsonConvert.DeserializeObject<LocalPackageJson>(sJsonString);
@@ -474,7 +471,7 @@ namespace WelmeVan
                                     var p = new LocalPackageItem();
                                     p.iId = iEffectId++;
                                     p.iMenuType = 1;
-                                    p.iResourceType = 1;
+                                    p.iResourceType = (int)Models.Constants.PluginSourceEnum.EffectWallpaper;
                                     p.sIdentifyKey = tmpIdentifyKey;
                                     p.sName = json.sName;
                                     p.sDesc = json.sDesc;
@@ -533,8 +530,7 @@ namespace WelmeVan
                     sJsonString = Encoding.Default.GetString(bts);
                 }
 
-                var json = new EffectDesignJson();
-                json = DeserializeOrNull<EffectDesignJson>(sJsonString);
+                var json = DeserializeOrNull<EffectDesignJson>(sJsonString);
                 if (json == null)
                 {
                     return null;
@@ -590,8 +586,7 @@ namespace WelmeVan
                 {
                     foreach (var d in designs)
                     {
-                        var design = d;
-                        design.iId = iDesignId++;
+                        d.iId = iDesignId++;
                         d.designPath = d.designPath.ToLower();
                         d.sConfigPath = d.sConfigPath.ToLower();
                         if (File.Exists(d.designPath) && !vExitsDesignPath.ContainsKey(d.designPath))
@@ -665,8 +660,7 @@ namespace WelmeVan
                     {
                         if (File.Exists(f.GetPackageDllPath().ToLower()))
                         {
-                            var p = new LocalPluginItem();
-                            p = f;
+                            var p = f;
                             //路径统一小写
                             p.sPackagePath = p.sPackagePath.ToLower();
                             p.iId = iPluginId++;
@@ -699,9 +693,7 @@ namespace WelmeVan
                             sJsonString = Encoding.Default.GetString(bts);
                         }
 
-                        var json = new LocalPluginJson();
-
-                        json = DeserializeOrNull<LocalPluginJson>(sJsonString);
+                        var json = DeserializeOrNull<LocalPluginJson>(sJsonString);
                         if (json == null)
                         {
                             continue;
@@ -718,7 +710,7 @@ namespace WelmeVan
 
                                     var p = new LocalPluginItem();
                                     p.iId = iPluginId++;
-                                    p.iResourceType = 1;
+                                    p.iResourceType = (int)Models.Constants.PluginSourceEnum.EffectWallpaper;
                                     p.sIdentifyKey = tmpIdentifyKey;
                                     p.sName = json.sName;
                                     p.sDesc = json.sDesc;
@@ -764,8 +756,7 @@ namespace WelmeVan
                     {
                         if (File.Exists(f.sPluginPath.ToLower()))
                         {
-                            var p = new LocalPluginGroupItem();
-                            p = f;
+                            var p = f;
                             p.iId = iPluginGroupId++;
                             //路径统一小写
                             p.sFullPath = p.sFullPath.ToLower();
@@ -1184,8 +1175,8 @@ namespace WelmeVan
 
                     List<LocalPluginGroupItem> tmpPluginGroupList = LoadPluginGroup();
 
-                    object obj = Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Explorer\Advanced", "IconsOnly", 1);
-                    bExplorerOnlyShowIcon = (int)obj == 1;
+                    object iconsOnly = Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Explorer\Advanced", "IconsOnly", 1);
+                    bExplorerOnlyShowIcon = (int)iconsOnly == 1;
 
                     _ = Application.Current.Dispatcher.InvokeAsync(() =>
                     {
@@ -1325,8 +1316,7 @@ namespace WelmeVan
                           RenvaNia.LogHelper.LogError("获取更新信息失败");
                           return;
                       }
-                      var up = new UpdataInfo();
-                      up = System.Text.Json.JsonSerializer.Deserialize<UpdataInfo>(resultStr);
+                      var up = System.Text.Json.JsonSerializer.Deserialize<UpdataInfo>(resultStr);
                       fNewVersion = GetVersion(up.version);
                       bHaveUpdata = fNewVersion > fVersion;
                       if (!bHaveUpdata)
@@ -1475,7 +1465,7 @@ namespace WelmeVan
                                 {
                                     OnDownloadFailed();
                                 }
-                            }), (object)null);
+                            }), null);
                     }
                     catch (Exception)
                     {
@@ -1721,7 +1711,7 @@ namespace WelmeVan
                     var p = new LocalPackageItem();
                     p.iId = iEffectId++;
                     p.iMenuType = 1;
-                    p.iResourceType = 0;
+                    p.iResourceType = (int)Models.Constants.PluginSourceEnum.Default;
                     p.sIdentifyKey = "DefaultEffectModule_v1.0";
                     p.sName = "Default Effect";
                     p.sDesc = "提供静态图片翻转&颜色变化";
@@ -1738,7 +1728,7 @@ namespace WelmeVan
                     var p = new LocalPackageItem();
                     p.iId = iEffectId++;
                     p.iMenuType = 0;
-                    p.iResourceType = 0;
+                    p.iResourceType = (int)Models.Constants.PluginSourceEnum.Default;
                     p.sIdentifyKey = "VideoEffectModule_v1.0";
                     p.sName = "Video Effect";
                     p.sDesc = "视频桌面";
@@ -1763,7 +1753,7 @@ namespace WelmeVan
                     var p = new LocalPackageItem();
                     p.iId = iEffectId++;
                     p.iMenuType = 0;
-                    p.iResourceType = 0;
+                    p.iResourceType = (int)Models.Constants.PluginSourceEnum.Default;
                     p.sIdentifyKey = "WebEffectModule_v1.0";
                     p.sName = "Web Effect";
                     p.sDesc = "网页桌面";
@@ -1787,7 +1777,7 @@ namespace WelmeVan
                 {
                     var p = new LocalPluginItem();
                     p.iId = iPluginId++;
-                    p.iResourceType = 0;
+                    p.iResourceType = (int)Models.Constants.PluginSourceEnum.Default;
                     p.sIdentifyKey = "DefaultPluginModule_v1.0";
                     p.sName = "时间插件";
                     p.sDesc = "显示当前日期时间";
@@ -2236,8 +2226,7 @@ namespace WelmeVan
                         }
                         else if (str == "System.Windows.Controls.Grid")
                         {
-                            var o = ((Grid)obj).Tag;
-                            LocalPluginGroupItem vitem = (LocalPluginGroupItem)o;
+                            var vitem = (LocalPluginGroupItem)((Grid)obj).Tag;
                             curMonitorEffectSetting.SwitchPluginGroup(vitem);
                         }
 
@@ -2668,8 +2657,7 @@ namespace WelmeVan
                             }
                             else
                             {
-                                var sPath = item.sPath;
-                                Instance.curMonitorEffectSetting.SwitchEffect(sPath, 1);
+                                Instance.curMonitorEffectSetting.SwitchEffect(item.sPath, 1);
                             }
 
                         }
@@ -2829,8 +2817,7 @@ namespace WelmeVan
                             }
                         }
 
-                        var vPlayList = ViewModel.MainSettingMgr.Instance.LoadPlayList(item.FilePath);
-                        _curMonitorEffectSetting.vPlayList = vPlayList;
+                        _curMonitorEffectSetting.vPlayList = ViewModel.MainSettingMgr.Instance.LoadPlayList(item.FilePath);
                     }
                     catch (Exception ex)
                     {
@@ -3561,7 +3548,7 @@ namespace WelmeVan
         int _iCurDownloadCount;
         //壁纸库
         public ulong CloseDonwloadPageTick;
-        public ulong RefreshMainPage;
+        public ulong RefreshMainPageTick;
         public ulong CloseDonwloadPageMaxTick = 60 * 3 * 1000;
         public ulong RefreshMainPageSpan = 60 * 60 * 1000;
         public string sImgLabKey
@@ -3982,12 +3969,12 @@ namespace WelmeVan
                     return null;
                 }
                 FileName = FileName.ToLower();
-                string filePath = "";
+                string sJsonString = "";
                 using (var f = new System.IO.StreamReader(FileName))
                 {
-                    filePath = f.ReadToEnd();
+                    sJsonString = f.ReadToEnd();
                 }
-                item = System.Text.Json.JsonSerializer.Deserialize<LocalWebItem>(filePath);
+                item = System.Text.Json.JsonSerializer.Deserialize<LocalWebItem>(sJsonString);
 
                 if (item == null || string.IsNullOrEmpty(item.FileName))
                 {
@@ -4285,8 +4272,7 @@ namespace WelmeVan
                     {
                         if (obj != null)
                         {
-                            int type = int.Parse(obj.ToString());
-                            iExitStyle = type;
+                            iExitStyle = int.Parse(obj.ToString());
                         }
                     }
                     catch (Exception ex)
@@ -4307,8 +4293,7 @@ namespace WelmeVan
                     {
                         if (obj != null)
                         {
-                            int type = int.Parse(obj.ToString());
-                            iPlayVideoType = type;
+                            iPlayVideoType = int.Parse(obj.ToString());
                         }
                     }
                     catch (Exception ex)
@@ -4329,8 +4314,7 @@ namespace WelmeVan
                     {
                         if (obj != null)
                         {
-                            int type = int.Parse(obj.ToString());
-                            iPluginIndepType = type;
+                            iPluginIndepType = int.Parse(obj.ToString());
                         }
                     }
                     catch (Exception ex)
@@ -5230,8 +5214,7 @@ namespace WelmeVan
                           }
                           else if (str == "System.Windows.Controls.Grid")
                           {
-                              var o1 = ((System.Windows.Controls.Grid)o).Tag;
-                              LocalPlayListItem vitem = (LocalPlayListItem)o1;
+                              var vitem = (LocalPlayListItem)((System.Windows.Controls.Grid)o).Tag;
                               SwitchPlayListEffect(vitem);
                           }
                       }
