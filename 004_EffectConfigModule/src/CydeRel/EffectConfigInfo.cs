@@ -12,7 +12,7 @@ namespace CydeRel
         public const int TYPE_PROGRAM = 1;
         public const int TYPE_VIDEO = 2;
         string _effectName = "";
-        int _effectType = 1;
+        int _effectType = TYPE_PROGRAM;
         bool _isMultiConfigs = false;
         string _curConfigKey = "default";
         string _effectFullPath = "";
@@ -1080,7 +1080,7 @@ namespace CydeRel
                 _timer = new System.Timers.Timer();
                 _timer.AutoReset = true;
                 _timer.Interval = 1000;
-                _timer.Elapsed += OnSwichTimer!; ;
+                _timer.Elapsed += OnSwichTimer;
             }
             // The countdown restarts from now on every start, so stopping and starting resets the
             // wait to a full span.
@@ -1110,7 +1110,7 @@ namespace CydeRel
                 // 2*60*1000 = 120000 ms. A return value of 0 means the span has not elapsed yet,
                 // and leftSec holds the seconds remaining.
                 UInt64 tmpVal = TimeHelp.CheckIntervalLeft(_curTick, (UInt64)effectAutoSwitchSpan * 60 * 1000, ref leftSec);
-                if (tmpVal == (UInt64)0)
+                if (tmpVal == 0)
                 {
                     effectAutoSwitchLeftSec = leftSec;
                     return;

@@ -162,7 +162,7 @@ namespace CydeRel
                     {
                         if (config.typeIndex >= 0)
                         {
-                            if (isDesign && config.typeIndex == 6)
+                            if (isDesign && config.typeIndex == EffectConfigItem.FOLDER_SELECT_INDEX)
                             {
                                 //复制相关文件.
                                 var filename = config.GetValue();
@@ -259,7 +259,7 @@ namespace CydeRel
                                 // Type index 6 values are files. They are copied into the design
                                 // folder and stored by file name only, and an empty value is
                                 // stored if the file cannot be copied.
-                                if (config.typeIndex == 6)
+                                if (config.typeIndex == EffectConfigItem.FOLDER_SELECT_INDEX)
                                 {
                                     //复制相关文件.
                                     var filename = config.GetValue();
