@@ -94,14 +94,14 @@ namespace CydeRel
             }
             multiTemps["default"] = multiData;
             _multiConfigs = multiTemps;
-            var telTempItems = new ObservableCollection<EffectMultiHeadItem>();
-            telTempItems.Add(new EffectMultiHeadItem() { key= "default" });
-            vMultiConfigHeadItem= telTempItems;
+            var headItems = new ObservableCollection<EffectMultiHeadItem>();
+            headItems.Add(new EffectMultiHeadItem() { key= "default" });
+            vMultiConfigHeadItem= headItems;
         }
         public void InitMultiConfig(EffectConfigList cfgList)
         {
             Dictionary<string, Dictionary<string, string>> multiTemps = new Dictionary<string, Dictionary<string, string>>();
-            var telTempItems = new ObservableCollection<EffectMultiHeadItem>();
+            var headItems = new ObservableCollection<EffectMultiHeadItem>();
             // Keys are lowercased so that lookups elsewhere, which also lowercase, still match. If
             // two entries differ only in case, the later one replaces the earlier values, but only
             // one head item is added for them.
@@ -116,7 +116,7 @@ namespace CydeRel
                         tmp[tmpItem.sKey] = tmpItem.sValue;
                     }
                     multiTemps[item.sConfigKey] = tmp;
-                    telTempItems.Add(new EffectMultiHeadItem() { key = item.sConfigKey });
+                    headItems.Add(new EffectMultiHeadItem() { key = item.sConfigKey });
                 }
                 else
                 {
@@ -129,7 +129,7 @@ namespace CydeRel
                 }
             }
             _multiConfigs = multiTemps;
-            vMultiConfigHeadItem = telTempItems;
+            vMultiConfigHeadItem = headItems;
         }
         public bool IsExistMultiKey(string multiKey)
         {
@@ -139,21 +139,21 @@ namespace CydeRel
         {
             try
             {
-                string defaultValue2 = "";
+                string value = "";
                 if (_multiConfigs.ContainsKey(multiKey))
                 {
                     if (_multiConfigs[multiKey].ContainsKey(key))
                     {
-                        defaultValue2 = _multiConfigs[multiKey][key];
+                        value = _multiConfigs[multiKey][key];
                     }
                 }
                 // A stored empty string counts as missing, so the caller's defaultValue is
                 // returned. An empty value therefore cannot be read back as itself.
-                if (String.IsNullOrEmpty(defaultValue2))
+                if (String.IsNullOrEmpty(value))
                 {
-                    defaultValue2 = defaultValue;
+                    value = defaultValue;
                 }
-                return defaultValue2;
+                return value;
             }
             catch { }
             return defaultValue;
