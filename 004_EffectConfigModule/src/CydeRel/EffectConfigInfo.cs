@@ -12,7 +12,7 @@ namespace CydeRel
         public const int TYPE_PROGRAM = 1;
         public const int TYPE_VIDEO = 2;
         string _effectName = "";
-        int _effectType = 1;
+        int _effectType = TYPE_PROGRAM;
         bool _isMultiConfigs = false;
         string _curConfigKey = "default";
         string _effectFullPath = "";
@@ -94,14 +94,14 @@ namespace CydeRel
             }
             multiTemps["default"] = multiData;
             _multiConfigs = multiTemps;
-            var telTempItems = new ObservableCollection<EffectMultiHeadItem>();
-            telTempItems.Add(new EffectMultiHeadItem() { key= "default" });
-            vMultiConfigHeadItem= telTempItems;
+            var headItems = new ObservableCollection<EffectMultiHeadItem>();
+            headItems.Add(new EffectMultiHeadItem() { key= "default" });
+            vMultiConfigHeadItem= headItems;
         }
         public void InitMultiConfig(EffectConfigList cfgList)
         {
             Dictionary<string, Dictionary<string, string>> multiTemps = new Dictionary<string, Dictionary<string, string>>();
-            var telTempItems = new ObservableCollection<EffectMultiHeadItem>();
+            var headItems = new ObservableCollection<EffectMultiHeadItem>();
             // Keys are lowercased so that lookups elsewhere, which also lowercase, still match. If
             // two entries differ only in case, the later one replaces the earlier values, but only
             // one head item is added for them.
@@ -116,7 +116,7 @@ namespace CydeRel
                         tmp[tmpItem.sKey] = tmpItem.sValue;
                     }
                     multiTemps[item.sConfigKey] = tmp;
-                    telTempItems.Add(new EffectMultiHeadItem() { key = item.sConfigKey });
+                    headItems.Add(new EffectMultiHeadItem() { key = item.sConfigKey });
                 }
                 else
                 {
@@ -129,7 +129,7 @@ namespace CydeRel
                 }
             }
             _multiConfigs = multiTemps;
-            vMultiConfigHeadItem = telTempItems;
+            vMultiConfigHeadItem = headItems;
         }
         public bool IsExistMultiKey(string multiKey)
         {
@@ -139,21 +139,21 @@ namespace CydeRel
         {
             try
             {
-                string defaultValue2 = "";
+                string value = "";
                 if (_multiConfigs.ContainsKey(multiKey))
                 {
                     if (_multiConfigs[multiKey].ContainsKey(key))
                     {
-                        defaultValue2 = _multiConfigs[multiKey][key];
+                        value = _multiConfigs[multiKey][key];
                     }
                 }
                 // A stored empty string counts as missing, so the caller's defaultValue is
                 // returned. An empty value therefore cannot be read back as itself.
-                if (String.IsNullOrEmpty(defaultValue2))
+                if (String.IsNullOrEmpty(value))
                 {
-                    defaultValue2 = defaultValue;
+                    value = defaultValue;
                 }
-                return defaultValue2;
+                return value;
             }
             catch { }
             return defaultValue;
@@ -1080,7 +1080,7 @@ namespace CydeRel
                 _timer = new System.Timers.Timer();
                 _timer.AutoReset = true;
                 _timer.Interval = 1000;
-                _timer.Elapsed += OnSwichTimer!; ;
+                _timer.Elapsed += OnSwichTimer;
             }
             // The countdown restarts from now on every start, so stopping and starting resets the
             // wait to a full span.
@@ -1110,7 +1110,7 @@ namespace CydeRel
                 // 2*60*1000 = 120000 ms. A return value of 0 means the span has not elapsed yet,
                 // and leftSec holds the seconds remaining.
                 UInt64 tmpVal = TimeHelp.CheckIntervalLeft(_curTick, (UInt64)effectAutoSwitchSpan * 60 * 1000, ref leftSec);
-                if (tmpVal == (UInt64)0)
+                if (tmpVal == 0)
                 {
                     effectAutoSwitchLeftSec = leftSec;
                     return;
