@@ -20,12 +20,12 @@ namespace WelmeVan
 			InitializeComponent();
 			// Enter saves the typed name as the save button does. It is taken on key down, so the
 			// Enter that dismisses a message box of Save_Click does not save again on its key up.
-			this.PreviewKeyDown += OnWindowKeyUp;
+			this.PreviewKeyDown += OnWindowKeyDown;
 		}
 		#endregion
 
 		#region 按键事件
-		private void OnWindowKeyUp(object sender, KeyEventArgs e)
+		private void OnWindowKeyDown(object sender, KeyEventArgs e)
 		{
 			try
 			{
