@@ -665,20 +665,20 @@ namespace WelmeVan.ViewModel
                 _tBackgroundConfig.effLum = MainVM.Instance.effLum;
 
                 // Background animation values go to a separate file from the main settings.
-                string dir3 = Path.GetDirectoryName(_sBackgroundCfgPath);
-                if (!Directory.Exists(dir3))
+                string backgroundDir = Path.GetDirectoryName(_sBackgroundCfgPath);
+                if (!Directory.Exists(backgroundDir))
                 {
-                    Directory.CreateDirectory(dir3);
+                    Directory.CreateDirectory(backgroundDir);
                 }
-                var options3 = new JsonSerializerOptions
+                var backgroundOptions = new JsonSerializerOptions
                 {
                     WriteIndented = true
                 };
 
-                var strJson3 = JsonSerializer.Serialize(_tBackgroundConfig, options3);
+                var strBackgroundJson = JsonSerializer.Serialize(_tBackgroundConfig, backgroundOptions);
                 using (var sw = File.CreateText(_sBackgroundCfgPath))
                 {
-                    sw.Write(strJson3);
+                    sw.Write(strBackgroundJson);
                     sw.Flush();
                 }
 
