@@ -610,8 +610,6 @@ namespace WelmeVan.ViewModel
                 taskinf.bTaskbarBlur = MainVM.Instance.bUserTaskbarBlur;
                 taskinf.bMaximizedStateChanged = MainVM.Instance.bTaskBarMaximizedStateChanged;
 
-                int iExitStyle = MainVM.Instance.iExitStyle;
-
                 List<MonitorEffectInfo> vList = new List<MonitorEffectInfo>();
                 foreach (KeyValuePair<int, MonitorEffectInfo> item in vDictMonitorEffect)
                 {
@@ -709,7 +707,7 @@ namespace WelmeVan.ViewModel
                         // The list's element type is LocalVideoBase, and System.Text.Json
                         // serializes by declared type. Only members declared on LocalVideoBase
                         // reach the file, not members added by LocalVideoItem.
-                        vList2.Add(item as LocalVideoBase);
+                        vList2.Add(item);
                     }
                 }
 
@@ -836,7 +834,6 @@ namespace WelmeVan.ViewModel
             {
                 if (File.Exists(path)) 
                 {
-                   ObservableCollection<LocalPlayListItem> list = new ObservableCollection<LocalPlayListItem>();
                    string str = ""; 
                    using (StreamReader r = new StreamReader(path))
                     {
