@@ -452,8 +452,8 @@ namespace WelmeVan
                 int iLeftSec = 0;
                 // The span is kept in minutes and the check works in milliseconds, so 1 hour 30
                 // minutes gives 90 * 60000 = 5,400,000 ms.
-                var allSec = GetCurSwitchSpan() * 60000;
-                var tmpTick = TimeHelp.CheckIntervalLeft(_curTick, (ulong)allSec, ref iLeftSec);
+                var allMs = GetCurSwitchSpan() * 60000;
+                var tmpTick = TimeHelp.CheckIntervalLeft(_curTick, (ulong)allMs, ref iLeftSec);
                 // A zero result is treated as not yet due. Only the remaining seconds are
                 // published, and no switch happens.
                 if (tmpTick == 0)
@@ -1514,8 +1514,7 @@ namespace WelmeVan
                               && -1 == sCurIdentifyKey.IndexOf("VideoEffectModule", StringComparison.CurrentCultureIgnoreCase)
                               )
                             {
-                                string strFile = it.Command;
-                                SwitchEffect(strFile, 1);
+                                SwitchEffect(it.Command, 1);
                             }
                             else
                             {
@@ -1698,12 +1697,12 @@ namespace WelmeVan
                     }
                 });
                 vPluginPowerInfo[key] = bPower;
-                LocalPluginItem it1 = MainVM.Instance.GetPluginItem(key);
+                LocalPluginItem pluginItem = MainVM.Instance.GetPluginItem(key);
                 // A key without a local plugin item is still recorded in vPluginPowerInfo, but
                 // nothing is sent to the service.
-                if (it1 != null)
+                if (pluginItem != null)
                 {
-                    service?.RunPlugin(it1, bPower);
+                    service?.RunPlugin(pluginItem, bPower);
                 }
             }
             catch (Exception ex)
