@@ -594,7 +594,7 @@ namespace WelmeVan
             // sPackagePath is ignored.
             if (String.IsNullOrEmpty(sIdentifyKey) == true)
             {
-                if (iResourceType == 0)
+                if (iResourceType == (int)Models.Constants.PluginSourceEnum.Default)
                 {
                     return AppDomain.CurrentDomain.BaseDirectory;
                 }
@@ -612,7 +612,7 @@ namespace WelmeVan
             // Type 0 resolves under the application folder and every other type under sEffectPath.
             // For example, type 1 with sEffectPath "D:\fx" and sPackagePath "rain" gives
             // "D:\fx\rain".
-            if (iResourceType == 0)
+            if (iResourceType == (int)Models.Constants.PluginSourceEnum.Default)
             {
                 return AppDomain.CurrentDomain.BaseDirectory + "\\" + sPackagePath;
             }
@@ -627,7 +627,7 @@ namespace WelmeVan
         /// </summary>
         public String GetPackageDllPath()
         {
-            if (iResourceType == 0 || iResourceType == 1)
+            if (iResourceType == (int)Models.Constants.PluginSourceEnum.Default || iResourceType == (int)Models.Constants.PluginSourceEnum.EffectWallpaper)
             {
                 return GetPackagePath() + "\\" + sModelName;
             }
