@@ -39,7 +39,7 @@ namespace WelmeVan.Helper
                     return "";
 
                 // Lower-casing before hashing maps paths differing only in case to one thumbnail.
-                string file_path_str = new string(filePath.ToLower());
+                string file_path_str = filePath.ToLower();
 
                 string md5 = ColkFx.Tools.StringTools.GetStringMD5(ref file_path_str).ToLower();
 

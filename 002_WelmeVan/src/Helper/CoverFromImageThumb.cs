@@ -40,7 +40,7 @@ namespace WelmeVan.Helper
                 if (string.IsNullOrEmpty(filePath))
                     return "";
 
-                string file_path_str = new string(filePath.ToLower());
+                string file_path_str = filePath.ToLower();
 
                 string md5 = ColkFx.Tools.StringTools.GetStringMD5(ref file_path_str).ToLower();
 
