@@ -1308,14 +1308,14 @@ namespace WelmeVan
                 bHavePluginInfo = false;
                 if (Directory.Exists(strPluginDir))
                 {
-                    string strPluginXmlFile = strPluginDir + "\\pluginList.cfg";
-                    if (File.Exists(strPluginXmlFile))
+                    string strPluginListFile = strPluginDir + "\\pluginList.cfg";
+                    if (File.Exists(strPluginListFile))
                     {
                         bHavePluginInfo = true;
                         string jsonString = "";
-                        using (var xm = new StreamReader(strPluginXmlFile))
+                        using (var sr = new StreamReader(strPluginListFile))
                         {
-                            jsonString = xm.ReadToEnd();
+                            jsonString = sr.ReadToEnd();
                         }
                         List<PluginLoadInfo> curPluginInfo = new List<PluginLoadInfo>();
                         curPluginInfo = System.Text.Json.JsonSerializer.Deserialize<List<PluginLoadInfo>>(jsonString);
@@ -1831,13 +1831,13 @@ namespace WelmeVan
                 {
                     return;
                 }
-                string strPluginXmlFile = pluginGroupItem.sPluginPath;
-                if (File.Exists(strPluginXmlFile))
+                string strPluginListFile = pluginGroupItem.sPluginPath;
+                if (File.Exists(strPluginListFile))
                 {
                     string jsonString = "";
-                    using (var xm = new StreamReader(strPluginXmlFile))
+                    using (var sr = new StreamReader(strPluginListFile))
                     {
-                        jsonString = xm.ReadToEnd();
+                        jsonString = sr.ReadToEnd();
                     }
                     List<PluginLoadInfo> curPluginInfo = new List<PluginLoadInfo>();
                     curPluginInfo = System.Text.Json.JsonSerializer.Deserialize<List<PluginLoadInfo>>(jsonString);
