@@ -630,11 +630,11 @@ namespace WelmeVan
         /// <summary>
         /// Values not listed fall back to Arrow; 17 and 18 both map to SizeNWSE.
         /// </summary>
-        private Cursor TranslateCursor(int wkeCursor)
+        private Cursor TranslateCursor(int iCursorType)
         {
             Cursor result = null;
 
-            switch (wkeCursor)
+            switch (iCursorType)
             {
 
                 case 0:
