@@ -610,8 +610,6 @@ namespace WelmeVan.ViewModel
                 taskinf.bTaskbarBlur = MainVM.Instance.bUserTaskbarBlur;
                 taskinf.bMaximizedStateChanged = MainVM.Instance.bTaskBarMaximizedStateChanged;
 
-                int iExitStyle = MainVM.Instance.iExitStyle;
-
                 List<MonitorEffectInfo> vList = new List<MonitorEffectInfo>();
                 foreach (KeyValuePair<int, MonitorEffectInfo> item in vDictMonitorEffect)
                 {
@@ -665,20 +663,20 @@ namespace WelmeVan.ViewModel
                 _tBackgroundConfig.effLum = MainVM.Instance.effLum;
 
                 // Background animation values go to a separate file from the main settings.
-                string dir3 = Path.GetDirectoryName(_sBackgroundCfgPath);
-                if (!Directory.Exists(dir3))
+                string backgroundDir = Path.GetDirectoryName(_sBackgroundCfgPath);
+                if (!Directory.Exists(backgroundDir))
                 {
-                    Directory.CreateDirectory(dir3);
+                    Directory.CreateDirectory(backgroundDir);
                 }
-                var options3 = new JsonSerializerOptions
+                var backgroundOptions = new JsonSerializerOptions
                 {
                     WriteIndented = true
                 };
 
-                var strJson3 = JsonSerializer.Serialize(_tBackgroundConfig, options3);
+                var strBackgroundJson = JsonSerializer.Serialize(_tBackgroundConfig, backgroundOptions);
                 using (var sw = File.CreateText(_sBackgroundCfgPath))
                 {
-                    sw.Write(strJson3);
+                    sw.Write(strBackgroundJson);
                     sw.Flush();
                 }
 
@@ -709,7 +707,7 @@ namespace WelmeVan.ViewModel
                         // The list's element type is LocalVideoBase, and System.Text.Json
                         // serializes by declared type. Only members declared on LocalVideoBase
                         // reach the file, not members added by LocalVideoItem.
-                        vList2.Add(item as LocalVideoBase);
+                        vList2.Add(item);
                     }
                 }
 
@@ -836,7 +834,6 @@ namespace WelmeVan.ViewModel
             {
                 if (File.Exists(path)) 
                 {
-                   ObservableCollection<LocalPlayListItem> list = new ObservableCollection<LocalPlayListItem>();
                    string str = ""; 
                    using (StreamReader r = new StreamReader(path))
                     {
